@@ -50,6 +50,38 @@ namespace LormeRio
         public byte sa_family;
     }
 
+    /// <summary>
+    /// Link-level address (AF_LINK): index, type and the name, address and selector lengths, then
+    /// sdl_data holding the interface name followed by the hardware address.
+    /// </summary>
+    internal class sockaddr_dl
+    {
+        public byte sdl_len;
+        public byte sdl_family;
+        public ushort sdl_index;
+        public byte sdl_type;
+        public byte sdl_nlen;
+        public byte sdl_alen;
+        public byte sdl_slen;
+        public byte[] sdl_data;
+
+        /// <summary>
+        /// Reads the fixed header, then sdl_len less those 8 bytes (at least 12) into sdl_data.
+        /// </summary>
+        public void Read(IntPtr ptr)
+        {
+            sdl_len = Marshal.ReadByte(ptr, 0);
+            sdl_family = Marshal.ReadByte(ptr, 1);
+            sdl_index = (ushort)Marshal.ReadInt16(ptr, 2);
+            sdl_type = Marshal.ReadByte(ptr, 4);
+            sdl_nlen = Marshal.ReadByte(ptr, 5);
+            sdl_alen = Marshal.ReadByte(ptr, 6);
+            sdl_slen = Marshal.ReadByte(ptr, 7);
+            sdl_data = new byte[Math.Max(12, sdl_len - 8)];
+            Marshal.Copy(IntPtr.Add(ptr, 8), sdl_data, 0, sdl_data.Length);
+        }
+    }
+
 
     /// <summary>
     /// Bits of ifa_flags, tested with bitwise and; for example UP | RUNNING is 0x41.

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Util;
 using Android.Widget;
-using Android.Webkit;
 using Android.Content;
 using Android.Net.Wifi;
 using Android.Views;

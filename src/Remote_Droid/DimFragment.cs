@@ -15,7 +15,7 @@ namespace Remote_Droid {
     /// </summary>
     public class DimFragment : Fragment {
         // Member Variables
-        static MiviLio m_remoteControl = null;
+        static MiviLio.MiviLio m_remoteControl = null;
         View m_DimView = null;
         bool m_enableButtons;
         ImageButton m_btnDim;
@@ -35,7 +35,7 @@ namespace Remote_Droid {
         /// The remote control is static, so this constructor sets it for every DimFragment
         /// instance.
         /// </summary>
-        public DimFragment(MiviLio remoteControl) {
+        public DimFragment(MiviLio.MiviLio remoteControl) {
             var updateList = new List<NotifyCodes>();
             updateList.Add(NotifyCodes.dim);
 

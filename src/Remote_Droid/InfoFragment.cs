@@ -8,10 +8,6 @@ using Android.Views;
 
 using MiviLio;
 using LormeRio;
-using AVModeType = LormeRio.AStoreType<LormeRio.AVMode>;
-using AVInputType = LormeRio.AStoreType<LormeRio.AVInput>;
-using AVVideoFormatType = LormeRio.AStoreType<LormeRio.AVVideoFormat>;
-using AVAudioBitstream = LormeRio.AStoreType<LormeRio.AVAudioBitstream>;
 
 namespace Remote_Droid
 {
@@ -27,7 +23,7 @@ namespace Remote_Droid
         /// one. The parameterless constructor leaves it as it was, so an instance rebuilt by the
         /// framework relies on an earlier instance having set it.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
         View m_InfoView;
         TextView m_txtInput;
         TextView m_txtMode;
@@ -63,7 +59,7 @@ namespace Remote_Droid
             m_updateList.Add(NotifyCodes.video_space);
         }
 
-        public InfoFragment(MiviLio remoteControl)
+        public InfoFragment(MiviLio.MiviLio remoteControl)
         {
             m_updateList = new List<NotifyCodes>();
             m_updateList.Add(NotifyCodes.source_tuner);

@@ -15,7 +15,7 @@ namespace Remote_Droid {
     /// </summary>
     public class LoudnessFragment : Fragment {
         // Member Variables
-        static MiviLio m_remoteControl = null;
+        static MiviLio.MiviLio m_remoteControl = null;
         View m_LoudnessView = null;
         bool m_enableButtons;
         ImageButton m_btnLoudness;
@@ -35,7 +35,7 @@ namespace Remote_Droid {
         /// The remote control is static, so this constructor sets it for every LoudnessFragment
         /// instance.
         /// </summary>
-        public LoudnessFragment(MiviLio remoteControl) {
+        public LoudnessFragment(MiviLio.MiviLio remoteControl) {
             var updateList = new List<NotifyCodes>();
             updateList.Add(NotifyCodes.loudness);
 

@@ -6,10 +6,6 @@ using Android.Views;
 
 using MiviLio;
 using LormeRio;
-using AVModeType = LormeRio.AStoreType<LormeRio.AVMode>;
-using AVInputType = LormeRio.AStoreType<LormeRio.AVInput>;
-using AVVideoFormatType = LormeRio.AStoreType<LormeRio.AVVideoFormat>;
-using AVAudioBitstream = LormeRio.AStoreType<LormeRio.AVAudioBitstream>;
 
 namespace Remote_Droid
 {
@@ -22,7 +18,7 @@ namespace Remote_Droid
         /// <summary>
         /// Static and shared across instances; see the note on the parameterless constructor.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
         View m_MenuView;
         ImageButton m_btnMenuUp;
         ImageButton m_btnMenuDown;
@@ -41,7 +37,7 @@ namespace Remote_Droid
         {
         }
 
-        public MenuFragment(MiviLio remoteControl)
+        public MenuFragment(MiviLio.MiviLio remoteControl)
         {
             m_remoteControl = remoteControl;
         }

@@ -23,7 +23,7 @@ namespace Remote_Droid
 		/// Static, so fragments the system recreates through the parameterless constructor still
 		/// reach the remote set by the last instance built with one.
 		/// </summary>
-		static MiviLio m_remoteControl = null;
+		static MiviLio.MiviLio m_remoteControl = null;
 		View m_ModeView = null;
 		DataFragment m_dataFragment = null;
 		ImageButton m_btnModeUp = null;
@@ -75,7 +75,7 @@ namespace Remote_Droid
 			m_updateList.Add (NotifyCodes.selected_movie_music);
 		}
 
-		public ModeFragment (MiviLio remoteControl)
+		public ModeFragment (MiviLio.MiviLio remoteControl)
 		{
 			m_updateList = new List<NotifyCodes> ();
 			m_updateList.Add (NotifyCodes.mode);

@@ -9,10 +9,6 @@ using Android.Views;
 
 using MiviLio;
 using LormeRio;
-using AVModeType = LormeRio.AStoreType<LormeRio.AVMode>;
-using AVInputType = LormeRio.AStoreType<LormeRio.AVInput>;
-using AVVideoFormatType = LormeRio.AStoreType<LormeRio.AVVideoFormat>;
-using AVAudioBitstream = LormeRio.AStoreType<LormeRio.AVAudioBitstream>;
 
 namespace Remote_Droid
 {
@@ -24,7 +20,7 @@ namespace Remote_Droid
         /// <summary>
         /// Static and shared across instances; see the note on the parameterless constructor.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
         View m_PowerView;
         ImageButton m_btnPowerOn;
         /// <summary>
@@ -39,7 +35,7 @@ namespace Remote_Droid
             m_updateList.Add(NotifyCodes.power);
         }
 
-        public PowerFragment(MiviLio remoteControl)
+        public PowerFragment(MiviLio.MiviLio remoteControl)
         {
             m_updateList = new List<NotifyCodes>();
             m_updateList.Add(NotifyCodes.power);

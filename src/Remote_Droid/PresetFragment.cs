@@ -15,7 +15,7 @@ namespace Remote_Droid {
     /// </summary>
     public class PresetFragment : Fragment {
         // Member Variables
-        static MiviLio m_remoteControl = null;
+        static MiviLio.MiviLio m_remoteControl = null;
         View m_PresetView = null;
         bool m_enableButtons;
         ImageButton m_btnPreset;
@@ -35,7 +35,7 @@ namespace Remote_Droid {
         /// The remote control is static, so this constructor sets it for every PresetFragment
         /// instance.
         /// </summary>
-        public PresetFragment(MiviLio remoteControl) {
+        public PresetFragment(MiviLio.MiviLio remoteControl) {
             var updateList = new List<NotifyCodes>();
             updateList.Add(NotifyCodes.speaker_preset);
 

@@ -51,6 +51,24 @@ namespace Remote_Droid {
 			// aapt resource value: 0x7f040005
 			public const int verydarkgray = 2130968581;
 			
+			// aapt resource value: 0x7f040007
+			public const int button_unavailable_color = 2130968583;
+			
+			// aapt resource value: 0x7f040008
+			public const int button_unselected_color = 2130968584;
+			
+			// aapt resource value: 0x7f040009
+			public const int input_color = 2130968585;
+			
+			// aapt resource value: 0x7f04000a
+			public const int text_disabled = 2130968586;
+			
+			// aapt resource value: 0x7f04000b
+			public const int text_highlighted = 2130968587;
+			
+			// aapt resource value: 0x7f04000c
+			public const int text_normal = 2130968588;
+			
 			static Color() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -448,6 +466,45 @@ namespace Remote_Droid {
 			
 			// aapt resource value: 0x7f020073
 			public const int v2_zone2_button_selector = 2130837619;
+			
+			// aapt resource value: 0x7f020074
+			public const int button_power_off = 2130837620;
+			
+			// aapt resource value: 0x7f020075
+			public const int button_power_on = 2130837621;
+			
+			// aapt resource value: 0x7f020076
+			public const int ic_zone2_off = 2130837622;
+			
+			// aapt resource value: 0x7f020077
+			public const int ic_zone2_on_b = 2130837623;
+			
+			// aapt resource value: 0x7f020078
+			public const int mute_button = 2130837624;
+			
+			// aapt resource value: 0x7f020079
+			public const int PowerOffBtn = 2130837625;
+			
+			// aapt resource value: 0x7f02007a
+			public const int PowerOnBtn = 2130837626;
+			
+			// aapt resource value: 0x7f02007b
+			public const int radioz2off = 2130837627;
+			
+			// aapt resource value: 0x7f02007c
+			public const int radioz2on = 2130837628;
+			
+			// aapt resource value: 0x7f02007d
+			public const int unmute_button = 2130837629;
+			
+			// aapt resource value: 0x7f02007e
+			public const int zone1_screen_radio_glyph_AM = 2130837630;
+			
+			// aapt resource value: 0x7f02007f
+			public const int zone1_screen_radio_glyph_disabled = 2130837631;
+			
+			// aapt resource value: 0x7f020080
+			public const int zone1_screen_radio_glyph_FM = 2130837632;
 			
 			static Drawable() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1011,6 +1068,372 @@ namespace Remote_Droid {
 			// aapt resource value: 0x7f0700b6
 			public const int zone2Row3 = 2131165366;
 			
+			// aapt resource value: 0x7f0700b8
+			public const int btn_mode_all_stereo = 2131165368;
+			
+			// aapt resource value: 0x7f0700b9
+			public const int btn_mode_auto = 2131165369;
+			
+			// aapt resource value: 0x7f0700ba
+			public const int btn_mode_direct = 2131165370;
+			
+			// aapt resource value: 0x7f0700bb
+			public const int btn_mode_dolby = 2131165371;
+			
+			// aapt resource value: 0x7f0700bc
+			public const int btn_mode_down = 2131165372;
+			
+			// aapt resource value: 0x7f0700bd
+			public const int btn_mode_dts = 2131165373;
+			
+			// aapt resource value: 0x7f0700be
+			public const int btn_mode_movie = 2131165374;
+			
+			// aapt resource value: 0x7f0700bf
+			public const int btn_mode_music = 2131165375;
+			
+			// aapt resource value: 0x7f0700c0
+			public const int btn_mode_ref_stereo = 2131165376;
+			
+			// aapt resource value: 0x7f0700c1
+			public const int btn_mode_stereo = 2131165377;
+			
+			// aapt resource value: 0x7f0700c2
+			public const int btn_mode_surround = 2131165378;
+			
+			// aapt resource value: 0x7f0700c3
+			public const int btn_mode_up = 2131165379;
+			
+			// aapt resource value: 0x7f0700c4
+			public const int btn_movie = 2131165380;
+			
+			// aapt resource value: 0x7f0700c5
+			public const int btn_music = 2131165381;
+			
+			// aapt resource value: 0x7f0700c6
+			public const int btn_z2_input_down = 2131165382;
+			
+			// aapt resource value: 0x7f0700c7
+			public const int btn_z2_input_up = 2131165383;
+			
+			// aapt resource value: 0x7f0700c8
+			public const int btn_z2_pwr = 2131165384;
+			
+			// aapt resource value: 0x7f0700c9
+			public const int btn_z2_volume_down = 2131165385;
+			
+			// aapt resource value: 0x7f0700ca
+			public const int btn_z2_volume_up = 2131165386;
+			
+			// aapt resource value: 0x7f0700cb
+			public const int btnBacksDn = 2131165387;
+			
+			// aapt resource value: 0x7f0700cc
+			public const int btnCenterDn = 2131165388;
+			
+			// aapt resource value: 0x7f0700cd
+			public const int btnSubwooferDn = 2131165389;
+			
+			// aapt resource value: 0x7f0700ce
+			public const int btnSurroundDn = 2131165390;
+			
+			// aapt resource value: 0x7f0700cf
+			public const int btnTunerAmFm = 2131165391;
+			
+			// aapt resource value: 0x7f0700d0
+			public const int btnTunerChannelDown = 2131165392;
+			
+			// aapt resource value: 0x7f0700d1
+			public const int btnTunerChannelUp = 2131165393;
+			
+			// aapt resource value: 0x7f0700d2
+			public const int btnTunerFreqDown = 2131165394;
+			
+			// aapt resource value: 0x7f0700d3
+			public const int btnTunerFreqUp = 2131165395;
+			
+			// aapt resource value: 0x7f0700d4
+			public const int btnTunerInput = 2131165396;
+			
+			// aapt resource value: 0x7f0700d5
+			public const int btnTunerSeekDown = 2131165397;
+			
+			// aapt resource value: 0x7f0700d6
+			public const int btnTunerSeekUp = 2131165398;
+			
+			// aapt resource value: 0x7f0700d7
+			public const int btnv2MenuDown = 2131165399;
+			
+			// aapt resource value: 0x7f0700d8
+			public const int btnv2MenuEnter = 2131165400;
+			
+			// aapt resource value: 0x7f0700d9
+			public const int btnv2MenuInputs = 2131165401;
+			
+			// aapt resource value: 0x7f0700da
+			public const int btnv2MenuLeft = 2131165402;
+			
+			// aapt resource value: 0x7f0700db
+			public const int btnv2MenuMode = 2131165403;
+			
+			// aapt resource value: 0x7f0700dc
+			public const int btnv2MenuPresets = 2131165404;
+			
+			// aapt resource value: 0x7f0700dd
+			public const int btnv2MenuRight = 2131165405;
+			
+			// aapt resource value: 0x7f0700de
+			public const int btnv2MenuTrims = 2131165406;
+			
+			// aapt resource value: 0x7f0700df
+			public const int btnv2MenuTuner = 2131165407;
+			
+			// aapt resource value: 0x7f0700e0
+			public const int btnv2MenuUp = 2131165408;
+			
+			// aapt resource value: 0x7f0700e1
+			public const int btnv2MenuZone2 = 2131165409;
+			
+			// aapt resource value: 0x7f0700e2
+			public const int buttonRefresh = 2131165410;
+			
+			// aapt resource value: 0x7f0700e3
+			public const int devicePicker = 2131165411;
+			
+			// aapt resource value: 0x7f0700e4
+			public const int dimFragment = 2131165412;
+			
+			// aapt resource value: 0x7f0700e5
+			public const int imgBtnZ2InputDown = 2131165413;
+			
+			// aapt resource value: 0x7f0700e6
+			public const int imgBtnZ2InputUp = 2131165414;
+			
+			// aapt resource value: 0x7f0700e7
+			public const int imgBtnZ2Power = 2131165415;
+			
+			// aapt resource value: 0x7f0700e8
+			public const int imgBtnZ2VolumeDown = 2131165416;
+			
+			// aapt resource value: 0x7f0700e9
+			public const int imgBtnZ2VolumeUp = 2131165417;
+			
+			// aapt resource value: 0x7f0700ea
+			public const int Info = 2131165418;
+			
+			// aapt resource value: 0x7f0700eb
+			public const int infoFragment = 2131165419;
+			
+			// aapt resource value: 0x7f0700ec
+			public const int infoFragmentv2 = 2131165420;
+			
+			// aapt resource value: 0x7f0700ed
+			public const int inputsFragment = 2131165421;
+			
+			// aapt resource value: 0x7f0700ee
+			public const int inputsFragmentv2 = 2131165422;
+			
+			// aapt resource value: 0x7f0700ef
+			public const int loudnessFragment = 2131165423;
+			
+			// aapt resource value: 0x7f0700f0
+			public const int Menu = 2131165424;
+			
+			// aapt resource value: 0x7f0700f1
+			public const int menuFragment = 2131165425;
+			
+			// aapt resource value: 0x7f0700f2
+			public const int menuFragmentv2 = 2131165426;
+			
+			// aapt resource value: 0x7f0700f3
+			public const int modeFragment = 2131165427;
+			
+			// aapt resource value: 0x7f0700f4
+			public const int Mute = 2131165428;
+			
+			// aapt resource value: 0x7f0700f5
+			public const int Power = 2131165429;
+			
+			// aapt resource value: 0x7f0700f6
+			public const int powerFragment = 2131165430;
+			
+			// aapt resource value: 0x7f0700f7
+			public const int powerVolumeFragment = 2131165431;
+			
+			// aapt resource value: 0x7f0700f8
+			public const int presetFragment = 2131165432;
+			
+			// aapt resource value: 0x7f0700f9
+			public const int presetFragmentv2 = 2131165433;
+			
+			// aapt resource value: 0x7f0700fa
+			public const int rethinkFragment = 2131165434;
+			
+			// aapt resource value: 0x7f0700fb
+			public const int SliderVolume = 2131165435;
+			
+			// aapt resource value: 0x7f0700fc
+			public const int sliderVolume_Back = 2131165436;
+			
+			// aapt resource value: 0x7f0700fd
+			public const int sliderVolume_Center = 2131165437;
+			
+			// aapt resource value: 0x7f0700fe
+			public const int sliderVolume_Subwoofer = 2131165438;
+			
+			// aapt resource value: 0x7f0700ff
+			public const int sliderVolume_Surround = 2131165439;
+			
+			// aapt resource value: 0x7f070100
+			public const int trim_Back_down_btn = 2131165440;
+			
+			// aapt resource value: 0x7f070101
+			public const int trim_Back_up_btn = 2131165441;
+			
+			// aapt resource value: 0x7f070102
+			public const int trim_Center_down_btn = 2131165442;
+			
+			// aapt resource value: 0x7f070103
+			public const int trim_Center_up_btn = 2131165443;
+			
+			// aapt resource value: 0x7f070104
+			public const int trim_Subwoofer_down_btn = 2131165444;
+			
+			// aapt resource value: 0x7f070105
+			public const int trim_Subwoofer_up_btn = 2131165445;
+			
+			// aapt resource value: 0x7f070106
+			public const int trim_Surround_down_btn = 2131165446;
+			
+			// aapt resource value: 0x7f070107
+			public const int trim_Surround_up_btn = 2131165447;
+			
+			// aapt resource value: 0x7f070108
+			public const int trimFragment = 2131165448;
+			
+			// aapt resource value: 0x7f070109
+			public const int trimFragmentv2 = 2131165449;
+			
+			// aapt resource value: 0x7f07010a
+			public const int tunerFragment = 2131165450;
+			
+			// aapt resource value: 0x7f07010b
+			public const int tunerFragmentv2 = 2131165451;
+			
+			// aapt resource value: 0x7f07010c
+			public const int tunerInfoFragment = 2131165452;
+			
+			// aapt resource value: 0x7f07010d
+			public const int txt_Backs_Volume = 2131165453;
+			
+			// aapt resource value: 0x7f07010e
+			public const int txt_Center_Volume = 2131165454;
+			
+			// aapt resource value: 0x7f07010f
+			public const int txt_channel_out = 2131165455;
+			
+			// aapt resource value: 0x7f070110
+			public const int txt_mode = 2131165456;
+			
+			// aapt resource value: 0x7f070111
+			public const int txt_program = 2131165457;
+			
+			// aapt resource value: 0x7f070112
+			public const int txt_RDS = 2131165458;
+			
+			// aapt resource value: 0x7f070113
+			public const int txt_signal = 2131165459;
+			
+			// aapt resource value: 0x7f070114
+			public const int txt_Subwoofer_Volume = 2131165460;
+			
+			// aapt resource value: 0x7f070115
+			public const int txt_Surround_Volume = 2131165461;
+			
+			// aapt resource value: 0x7f070116
+			public const int txt_z2_input_state = 2131165462;
+			
+			// aapt resource value: 0x7f070117
+			public const int txt_z2_volume = 2131165463;
+			
+			// aapt resource value: 0x7f070118
+			public const int txtInfoAudioBits = 2131165464;
+			
+			// aapt resource value: 0x7f070119
+			public const int txtInfoAudioBitstream = 2131165465;
+			
+			// aapt resource value: 0x7f07011a
+			public const int txtInfoAudioInput = 2131165466;
+			
+			// aapt resource value: 0x7f07011b
+			public const int txtInfoVideoFormat = 2131165467;
+			
+			// aapt resource value: 0x7f07011c
+			public const int txtInfoVideoInput = 2131165468;
+			
+			// aapt resource value: 0x7f07011d
+			public const int txtInfoVideoSpace = 2131165469;
+			
+			// aapt resource value: 0x7f07011e
+			public const int txtInput = 2131165470;
+			
+			// aapt resource value: 0x7f07011f
+			public const int txtTunerChannel = 2131165471;
+			
+			// aapt resource value: 0x7f070120
+			public const int txtTunerProgram = 2131165472;
+			
+			// aapt resource value: 0x7f070121
+			public const int txtTunerRDS = 2131165473;
+			
+			// aapt resource value: 0x7f070122
+			public const int txtTunerSignal = 2131165474;
+			
+			// aapt resource value: 0x7f070123
+			public const int txtVolume = 2131165475;
+			
+			// aapt resource value: 0x7f070124
+			public const int version_text = 2131165476;
+			
+			// aapt resource value: 0x7f070125
+			public const int Volume_Down = 2131165477;
+			
+			// aapt resource value: 0x7f070126
+			public const int Volume_Slider = 2131165478;
+			
+			// aapt resource value: 0x7f070127
+			public const int Volume_Up = 2131165479;
+			
+			// aapt resource value: 0x7f070128
+			public const int volumeFragment = 2131165480;
+			
+			// aapt resource value: 0x7f070129
+			public const int zone1_btnChannelDown = 2131165481;
+			
+			// aapt resource value: 0x7f07012a
+			public const int zone1_btnFrequencyDown = 2131165482;
+			
+			// aapt resource value: 0x7f07012b
+			public const int zone1_btnSeekDown = 2131165483;
+			
+			// aapt resource value: 0x7f07012c
+			public const int zone1_fbtnChannelUp = 2131165484;
+			
+			// aapt resource value: 0x7f07012d
+			public const int zone1_fbtnFrequencyUp = 2131165485;
+			
+			// aapt resource value: 0x7f07012e
+			public const int zone1_fbtnSeekUp = 2131165486;
+			
+			// aapt resource value: 0x7f07012f
+			public const int zone1_pressbtnAMFM = 2131165487;
+			
+			// aapt resource value: 0x7f070130
+			public const int zone2Fragment = 2131165488;
+			
+			// aapt resource value: 0x7f070131
+			public const int zone2Fragmentv2 = 2131165489;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -1105,6 +1528,90 @@ namespace Remote_Droid {
 			// aapt resource value: 0x7f03001b
 			public const int Zone2_screen = 2130903067;
 			
+			// aapt resource value: 0x7f03001c
+			public const int Dim_Main = 2130903068;
+			
+			// aapt resource value: 0x7f03001d
+			public const int fragment_inputs = 2130903069;
+			
+			// aapt resource value: 0x7f03001e
+			public const int fragment_preset = 2130903070;
+			
+			// aapt resource value: 0x7f03001f
+			public const int fragment_v2Trim = 2130903071;
+			
+			// aapt resource value: 0x7f030020
+			public const int fragment_zone1_tuner = 2130903072;
+			
+			// aapt resource value: 0x7f030021
+			public const int Info = 2130903073;
+			
+			// aapt resource value: 0x7f030022
+			public const int Inputs = 2130903074;
+			
+			// aapt resource value: 0x7f030023
+			public const int Loudness_Main = 2130903075;
+			
+			// aapt resource value: 0x7f030024
+			public const int main = 2130903076;
+			
+			// aapt resource value: 0x7f030025
+			public const int mainv2 = 2130903077;
+			
+			// aapt resource value: 0x7f030026
+			public const int Menu = 2130903078;
+			
+			// aapt resource value: 0x7f030027
+			public const int mode = 2130903079;
+			
+			// aapt resource value: 0x7f030028
+			public const int Power = 2130903080;
+			
+			// aapt resource value: 0x7f030029
+			public const int Preset_Main = 2130903081;
+			
+			// aapt resource value: 0x7f03002a
+			public const int settingsTab = 2130903082;
+			
+			// aapt resource value: 0x7f03002b
+			public const int Trim_Main = 2130903083;
+			
+			// aapt resource value: 0x7f03002c
+			public const int tunerTab = 2130903084;
+			
+			// aapt resource value: 0x7f03002d
+			public const int TunerView = 2130903085;
+			
+			// aapt resource value: 0x7f03002e
+			public const int v2InfoView = 2130903086;
+			
+			// aapt resource value: 0x7f03002f
+			public const int v2MenuView = 2130903087;
+			
+			// aapt resource value: 0x7f030030
+			public const int v2PowerVolumeScreen = 2130903088;
+			
+			// aapt resource value: 0x7f030031
+			public const int v2rethink_layout = 2130903089;
+			
+			// aapt resource value: 0x7f030032
+			public const int v2tunerinfo_layout = 2130903090;
+			
+			// aapt resource value: 0x7f030033
+			public const int v2zone2_layout = 2130903091;
+			
+			// aapt resource value: 0x7f030034
+			public const int Volume = 2130903092;
+			
+			// aapt resource value: 0x7f030035
+			public const int zone1Tab = 2130903093;
+			
+			// aapt resource value: 0x7f030036
+			public const int zone2power = 2130903094;
+			
+			// aapt resource value: 0x7f030037
+			public const int zone2Tab = 2130903095;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -1135,6 +1642,21 @@ namespace Remote_Droid {
 			
 			// aapt resource value: 0x7f050005
 			public const int zone2Tab_text = 2131034117;
+			
+			// aapt resource value: 0x7f050007
+			public const int mainTabText = 2131034119;
+			
+			// aapt resource value: 0x7f050008
+			public const int settingsTabText = 2131034120;
+			
+			// aapt resource value: 0x7f050009
+			public const int tunerTabText = 2131034121;
+			
+			// aapt resource value: 0x7f05000a
+			public const int zone1TabText = 2131034122;
+			
+			// aapt resource value: 0x7f05000b
+			public const int zone2TabText = 2131034123;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -16,7 +16,7 @@ namespace Remote_Droid {
     /// </summary>
     public class TrimFragment : Fragment {
         // Member Variables
-        static MiviLio m_remoteControl = null;
+        static MiviLio.MiviLio m_remoteControl = null;
         View m_TrimView = null;
         bool m_enableButtons;
         bool m_hidden;
@@ -53,7 +53,7 @@ namespace Remote_Droid {
         /// constructor sets it for every TrimFragment, including ones later made with the
         /// parameterless constructor.
         /// </summary>
-        public TrimFragment(MiviLio remoteControl) {
+        public TrimFragment(MiviLio.MiviLio remoteControl) {
             var updateList = new List<NotifyCodes>();
             updateList.Add(NotifyCodes.center);
             updateList.Add(NotifyCodes.subwoofer);

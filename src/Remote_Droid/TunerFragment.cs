@@ -23,7 +23,7 @@ namespace Remote_Droid
         /// Static, so a fragment Android re-creates through the parameterless constructor still
         /// sends to the controller handed to the last instance built with one.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
 
         View m_TunerView;
 
@@ -61,7 +61,7 @@ namespace Remote_Droid
                                                  };
         }
 
-        public TunerFragment(MiviLio remoteControl)
+        public TunerFragment(MiviLio.MiviLio remoteControl)
         {
             m_updateList = new List<NotifyCodes> { NotifyCodes.tuner_band,
                                                    NotifyCodes.tuner_channel,

@@ -8,10 +8,6 @@ using Android.Views;
 
 using MiviLio;
 using LormeRio;
-using AVModeType = LormeRio.AStoreType<LormeRio.AVMode>;
-using AVInputType = LormeRio.AStoreType<LormeRio.AVInput>;
-using AVVideoFormatType = LormeRio.AStoreType<LormeRio.AVVideoFormat>;
-using AVAudioBitstream = LormeRio.AStoreType<LormeRio.AVAudioBitstream>;
 
 namespace Remote_Droid
 {
@@ -23,7 +19,7 @@ namespace Remote_Droid
         /// <summary>
         /// Static and shared across instances; see the note on the parameterless constructor.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
         View m_VolumeView;
         ImageButton m_btnVolumeUp;
         ImageButton m_btnVolumeDown;
@@ -37,7 +33,7 @@ namespace Remote_Droid
             m_updateList.Add(NotifyCodes.volume);
         }
 
-        public VolumeFragment(MiviLio remoteControl)
+        public VolumeFragment(MiviLio.MiviLio remoteControl)
         {
             m_updateList = new List<NotifyCodes>();
             m_updateList.Add(NotifyCodes.volume);

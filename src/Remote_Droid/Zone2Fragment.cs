@@ -6,7 +6,6 @@ using Android.Content;
 using Android.Widget;
 using Android.OS;
 using Android.Views;                                                               
-using Android.Views.Animations;
                                                                
 using LormeRio;
 using MiviLio;
@@ -23,7 +22,7 @@ namespace Remote_Droid
 		/// Static for the same reason as in ModeFragment: instances rebuilt by the system have no
 		/// constructor argument.
 		/// </summary>
-		static MiviLio m_remoteControl = null;
+		static MiviLio.MiviLio m_remoteControl = null;
 		View m_Zone2View = null;
 		bool m_z2PowerOn = false;
 		ImageButton m_btnZ2InputUp = null;
@@ -46,7 +45,7 @@ namespace Remote_Droid
 			m_updateList.Add (NotifyCodes.zone2_volume);
 		}
 
-		public Zone2Fragment (MiviLio remoteControl)
+		public Zone2Fragment (MiviLio.MiviLio remoteControl)
 		{
 			m_updateList = new List<NotifyCodes> ();
 			m_updateList.Add (NotifyCodes.zone2_power);

@@ -23,7 +23,7 @@ namespace Remote_Droid
         /// Static, so a copy re-created by Android through the parameterless constructor still
         /// reaches the controller.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
 
         View m_v2InfoView;
 
@@ -63,7 +63,7 @@ namespace Remote_Droid
                                                  };
         }
 
-        public v2InfoFragment(MiviLio remoteControl)
+        public v2InfoFragment(MiviLio.MiviLio remoteControl)
         {
             m_updateList = new List<NotifyCodes> { NotifyCodes.source_tuner,
                                                    NotifyCodes.source,

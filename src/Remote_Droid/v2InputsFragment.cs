@@ -21,7 +21,7 @@ namespace Remote_Droid
 	    /// <summary>
 	    /// Shared across instances; see the same field in the preset screen.
 	    /// </summary>
-	    static MiviLio m_remoteControl;
+	    static MiviLio.MiviLio m_remoteControl;
 
 	    View m_InputsView;
         DataFragment m_dataFragment;
@@ -68,7 +68,7 @@ namespace Remote_Droid
 			m_updateList = nlist;
 		}
 
-        public v2InputsFragment(MiviLio remoteControl) : base()
+        public v2InputsFragment(MiviLio.MiviLio remoteControl) : base()
         {
             InputNames = new Dictionary<TextView, string>();
             

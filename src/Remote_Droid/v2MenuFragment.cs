@@ -21,7 +21,7 @@ namespace Remote_Droid
         /// Static, so a re-created copy still reaches the controller passed to the last constructed
         /// instance.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
 
         View m_MenuView;
 
@@ -42,7 +42,7 @@ namespace Remote_Droid
 
         public v2MenuFragment() {}
 
-        public v2MenuFragment(MiviLio remoteControl)
+        public v2MenuFragment(MiviLio.MiviLio remoteControl)
         {
             m_remoteControl = remoteControl;
         }

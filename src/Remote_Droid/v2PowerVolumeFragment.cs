@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Runtime;
-using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -25,7 +24,7 @@ namespace Remote_Droid
         /// Static, so the remote passed to the second constructor is still reachable when the
         /// system recreates this fragment through the parameterless constructor.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
         private DataFragment m_dataFragment;
 
         private View m_PowerVolumeView;

@@ -24,7 +24,7 @@ namespace Remote_Droid
 		/// Static, so every instance shares the remote passed to the last constructor that took
 		/// one; the default constructor leaves it as it was.
 		/// </summary>
-		static MiviLio m_remoteControl;
+		static MiviLio.MiviLio m_remoteControl;
 		View m_PresetView;
 		DataFragment m_dataFragment;
 		
@@ -52,7 +52,7 @@ namespace Remote_Droid
 			m_updateList = nlist;
 		}
 
-        public v2PresetFragment(MiviLio remoteControl) : base()
+        public v2PresetFragment(MiviLio.MiviLio remoteControl) : base()
         {
 			m_currentPreset = string.Empty;
 			

@@ -21,7 +21,7 @@ namespace Remote_Droid
         /// Static, so every instance shares the remote passed to the last constructor that received
         /// one; the parameterless constructor leaves it untouched.
         /// </summary>
-        private static MiviLio m_remoteControl;
+        private static MiviLio.MiviLio m_remoteControl;
         private View m_TrimView = null;
         private DataFragment m_dataFragment;
         private ImageButton m_btnCenterUp;
@@ -78,7 +78,7 @@ namespace Remote_Droid
             };
         }
 
-        public v2TrimFragment(MiviLio remoteControl)
+        public v2TrimFragment(MiviLio.MiviLio remoteControl)
         {
             m_updateList = new List<NotifyCodes>
             {

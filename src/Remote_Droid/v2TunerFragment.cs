@@ -24,7 +24,7 @@ namespace Remote_Droid
         /// <summary>
         /// Shared across instances; see the same field in the preset screen.
         /// </summary>
-        static MiviLio m_remoteControl;
+        static MiviLio.MiviLio m_remoteControl;
 
         View m_TunerView;
         
@@ -56,7 +56,7 @@ namespace Remote_Droid
 			};
 		}
 
-        public v2TunerFragment(MiviLio remoteControl) : base()
+        public v2TunerFragment(MiviLio.MiviLio remoteControl) : base()
         {
 	        m_updateList = new List<NotifyCodes> {
 		        NotifyCodes.tuner_band, NotifyCodes.tuner_channel, NotifyCodes.tuner_signal, NotifyCodes.tuner_program, NotifyCodes.tuner_RDS				

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 
-using Android.Com.Prirovo;
 using Android.Widget;
 using MiviLio;
 using LormeRio;
 using Android.Views;
-using Remote_Pro;
 
 namespace Remote_Droid
 {

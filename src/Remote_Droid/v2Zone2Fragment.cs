@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Widget;
-using Android.Com.Prirovo;
 using Android.Views;
 using MiviLio;
 using LormeRio;
-using Remote_Pro;
 
 namespace Remote_Droid
 {
