@@ -75,7 +75,7 @@ namespace Android.Content.Res
         private Resources(Assembly app)
         {
             Assembly = app;
-            m_folder = Path.GetDirectoryName(app.Location);
+            m_folder = Path.GetDirectoryName(new Uri(app.CodeBase).LocalPath);
             Type r = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
             foreach (Type kind in r.GetNestedTypes())
             {
