@@ -1,0 +1,84 @@
+namespace Remote.Tests
+{
+    using System.Linq;
+    using System.Net;
+    using Android.Widget;
+    using Device;
+    using Launcher;
+    using Xunit;
+
+    /// <summary>
+    /// Jobs 2 and 3: processors on the subnet fill the picker; the selected one's values show and
+    /// follow its notifications.
+    /// </summary>
+    public class DiscoveryTests
+    {
+        private static string Entries(Host host)
+        {
+            Spinner picker = host.Find<Spinner>("devicePicker");
+            return string.Join(", ", Enumerable.Range(0, picker.Count).Select(i => picker.GetItemAtPosition(i).ToString()));
+        }
+
+        [Fact]
+        public void TwoProcessorsWithOneNameAreListedApart()
+        {
+            using (AppRun run = new AppRun(false, "2.0", "Theater", "127.0.0.2", "127.0.0.3"))
+            {
+                Assert.Equal("Theater, Theater 2", Entries(run.Host));
+            }
+        }
+
+        [Fact]
+        public void WithNoneThePickerStaysEmptyAndRefreshFindsOneStartedLater()
+        {
+            using (Host host = new Host(false))
+            {
+                Assert.Equal(string.Empty, Entries(host));
+                Assert.Empty(host.Activity.Dialogs);
+                using (Processor processor = new Processor(IPAddress.Parse("127.0.0.2"), "Den"))
+                {
+                    processor.Start();
+                    host.Run("click buttonRefresh");
+                    Assert.Equal("Den", Entries(host));
+                    Assert.True(host.WaitFor(() => processor.Received.Any(p => p.Contains("<prirovoSubscription>"))));
+                    host.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void SelectedProcessorsValuesShowAndFollowItsNotifications()
+        {
+            using (AppRun run = new AppRun(false))
+            {
+                run.Run("tab Zone 1");
+                Assert.True(run.Shows("txtVolume", "-40.0"));
+                Assert.Equal("Blu-ray", run.Text("txtInput"));
+                run.Processor.Set("volume", "-20.5");
+                Assert.True(run.Shows("txtVolume", "-20.5"));
+            }
+        }
+
+        [Fact]
+        public void ReselectingAsksForAnUpdateAndAnotherProcessorsValuesAreIgnored()
+        {
+            using (AppRun run = new AppRun(false, "2.0", "Theater", "127.0.0.2", "127.0.0.3"))
+            {
+                // Either may answer the ping first; the first listed is selected as the app starts.
+                Processor first = run.Processors.Single(p => p.Received.Any(r => r.Contains("<prirovoSubscription>")));
+                Processor second = run.Processors.Single(p => p != first);
+                second.Set("volume", "-30.0");
+                run.Run("pick devicePicker Theater 2", "tab Zone 1");
+                Assert.True(run.Shows("txtVolume", "-30.0"));
+                run.Run("tab Main", "pick devicePicker Theater", "tab Zone 1");
+                Assert.True(run.Shows("txtVolume", "-40.0"));
+                Assert.Single(first.Received.Where(p => p.Contains("<prirovoSubscription>")));
+                Assert.Contains(first.Received, p => p.Contains("<prirovoUpdate>") && p.Contains("<selected_mode />"));
+
+                second.Set("volume", "-10.0");
+                run.Host.Wait(300);
+                Assert.Equal("-40.0", run.Text("txtVolume"));
+            }
+        }
+    }
+}
