@@ -3,13 +3,6 @@
 // Only the members the app calls, each doing what Android does for them.
 namespace Android.Content
 {
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Linq;
-    using System.Reflection;
-    using System.Xml;
-
     /// <summary>
     /// Access to the app's resources and system services.
     /// </summary>
