@@ -1,0 +1,253 @@
+namespace Remote.Tests
+{
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Linq;
+    using Android.Views;
+    using Android.Widget;
+    using Remote_Droid;
+    using Xunit;
+
+    /// <summary>
+    /// Jobs 4 to 7 on the phone and tablet displays: zone 1 power, volume, inputs and menu; and the
+    /// repeat timer, throttle gate and volume slider mapping they rest on.
+    /// </summary>
+    public class Zone1Tests
+    {
+        private static bool Enabled(AppRun run, string idName)
+        {
+            return run.Host.Find<View>(idName).Enabled;
+        }
+
+        private static int Image(AppRun run, string idName)
+        {
+            return run.Host.Find<ImageButton>(idName).ImageResource;
+        }
+
+        private static string Colour(AppRun run, string idName)
+        {
+            return run.Host.Activity.Resources.GetColorName(run.Host.Find<TextView>(idName).TextColor.Value);
+        }
+
+        /// <summary>
+        /// A touch on a view (on a slider, at a progress), without the typed lines' settling wait.
+        /// </summary>
+        private static void Touch(AppRun run, string idName, MotionEventActions action, int progress = 0)
+        {
+            SeekBar bar = run.Host.Find<View>(idName) as SeekBar;
+            run.Host.Find<View>(idName).DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, bar == null ? 5 : bar.PositionOf(progress), 5, 0));
+        }
+
+        [Fact]
+        public void PowerButtonSendsFromTheReportedStateAndZone1FollowsIt()
+        {
+            foreach (bool tablet in new[] { false, true })
+            {
+                using (AppRun run = new AppRun(tablet))
+                {
+                    string power = tablet ? "Power" : "btnPowerOn", volume = tablet ? "txtInfoVolume" : "txtVolume";
+                    string[] controls = tablet ? new[] { "Volume_Up", "Mute", "Volume_Slider", "btnInput1", "btnv2MenuUp" }
+                        : new[] { "btnVolumeUp", "btnMute", "btnInput1", "btnMenuUp" };
+                    int on = tablet ? Resource.Drawable.button_power_on : Resource.Drawable.PowerOnBtn;
+                    int off = tablet ? Resource.Drawable.button_power_off : Resource.Drawable.PowerOffBtn;
+                    run.Run("tab Zone 1");
+                    Assert.True(run.Shows(volume, "-40.0"));
+                    Assert.Equal(on, Image(run, power));
+
+                    run.Run("click " + power);
+                    Assert.True(run.Shows(volume, string.Empty));
+                    Assert.Single(run.Sent("power_off"));
+                    Assert.Equal(off, Image(run, power));
+                    Assert.All(controls, c => Assert.False(Enabled(run, c), c));
+                    Assert.True(Enabled(run, power));
+
+                    run.Run("click " + power);
+                    Assert.True(run.Shows(volume, "-40.0"));
+                    Assert.Equal(on, Image(run, power));
+                    Assert.All(controls, c => Assert.True(Enabled(run, c), c));
+
+                    // Switched off on the processor itself: the button follows the report.
+                    run.Processor.Set("power", "Off");
+                    Assert.True(run.Host.WaitFor(() => Image(run, power) == off));
+                    run.Run("click " + power);
+                    Assert.True(run.Shows(volume, "-40.0"));
+                    Assert.Equal(2, run.Sent("power_on").Count);
+                    Assert.Single(run.Sent("power_off"));
+                }
+            }
+        }
+
+        [Fact]
+        public void VolumeStepsMuteAndSliderShowInTheInfoPanel()
+        {
+            using (AppRun run = new AppRun(false))
+            {
+                run.Run("tab Zone 1", "click btnVolumeUp");
+                Assert.True(run.Shows("txtVolume", "-39.0"));
+                run.Run("click btnVolumeDown", "click btnVolumeDown");
+                Assert.True(run.Shows("txtVolume", "-41.0"));
+                run.Run("click btnMute");
+                Assert.True(run.Shows("txtVolume", "Mute"));
+            }
+            using (AppRun run = new AppRun(true))
+            {
+                run.Run("tab Zone 1", "click Volume_Up");
+                Assert.True(run.Shows("txtInfoVolume", "-39.0"));
+                Assert.Equal(Resource.Drawable.unmute_button, Image(run, "Mute"));
+                run.Run("slide Volume_Slider 53 80");
+                Assert.True(run.Shows("txtInfoVolume", "-10.5"));
+                run.Run("click Mute");
+                Assert.True(run.Shows("txtInfoVolume", "Mute"));
+                Assert.Equal(Resource.Drawable.mute_button, Image(run, "Mute"));
+                run.Run("click Mute");
+                Assert.True(run.Shows("txtInfoVolume", "-10.5"));
+                Assert.Equal(Resource.Drawable.unmute_button, Image(run, "Mute"));
+            }
+        }
+
+        [Fact]
+        public void InputsSelectTheSourceAndTheTabletShowsNamesAvailabilityAndTheCurrentOne()
+        {
+            using (AppRun run = new AppRun(false))
+            {
+                run.Run("tab Zone 1", "click btnInput7");
+                Assert.True(run.Shows("txtInput", "Phono"));
+                run.Run("click btnInputTuner");
+                Assert.True(run.Shows("txtInput", "Tuner"));
+                run.Run("click btnInputUp");
+                Assert.True(run.Shows("txtInput", "Blu-ray"));
+                run.Run("click btnInputDown");
+                Assert.True(run.Shows("txtInput", "Tuner"));
+            }
+            using (AppRun run = new AppRun(true))
+            {
+                run.Run("tab Zone 1");
+                Assert.True(run.Shows("txtInfoInput", "Blu-ray"));
+                Assert.Equal("Tuner Blu-ray Cable Game Media CD TV Phono Aux", string.Join(" ", new[] { "btnTunerInput" }
+                    .Concat(Enumerable.Range(1, 8).Select(i => "btnInput" + i)).Select(run.Text)));
+                Assert.Equal("input_color", Colour(run, "btnInput1"));
+                // Input 8 is not available on the processor.
+                Assert.False(Enabled(run, "btnInput8"));
+                Assert.Equal("button_unavailable_color", Colour(run, "btnInput8"));
+                Assert.True(Enabled(run, "btnInput7"));
+
+                run.Run("click btnInput3");
+                Assert.True(run.Shows("txtInfoInput", "Game"));
+                Assert.Equal("input_color", Colour(run, "btnInput3"));
+                Assert.Equal("button_unselected_color", Colour(run, "btnInput1"));
+                run.Run("click btnInputUp");
+                Assert.True(run.Shows("txtInfoInput", "Media"));
+                Assert.Equal("input_color", Colour(run, "btnInput4"));
+
+                run.Processor.Set("input_8", "Turntable", true);
+                Assert.True(run.Shows("btnInput8", "Turntable"));
+                Assert.True(Enabled(run, "btnInput8"));
+                run.Run("click btnInput8");
+                Assert.True(run.Shows("txtInfoInput", "Turntable"));
+                Assert.Equal("input_color", Colour(run, "btnInput8"));
+            }
+        }
+
+        [Fact]
+        public void MenuKeysSendTheirCommandsAndArrowsRepeatWhileHeld()
+        {
+            foreach (bool tablet in new[] { false, true })
+            {
+                using (AppRun run = new AppRun(tablet))
+                {
+                    string m = tablet ? "btnv2Menu" : "btnMenu";
+                    run.Run("tab Zone 1", "click " + m + "Up", "click " + m + "Down", "click " + m + "Left", "click " + m + "Enter");
+                    run.Run("click " + (tablet ? "Menu" : "btnMenu"), "click " + (tablet ? "Info" : "btnInfo"), "press " + m + "Right");
+                    Assert.True(run.Host.WaitFor(() => run.Sent("right").Count >= 3));
+                    run.Run("release " + m + "Right");
+                    int held = run.Sent("right").Count;
+                    foreach (string command in new[] { "up", "down", "left", "enter", "menu", "info" })
+                    {
+                        Assert.True(run.Host.WaitFor(() => run.Sent(command).Count == 1), command);
+                    }
+                    Assert.Equal(held, run.Sent("right").Count);
+                }
+            }
+        }
+
+        [Fact]
+        public void HeldStepIsSentAtOnceThenRepeatsFromHalfASecondEveryTenthUntilReleaseOrAnError()
+        {
+            using (AppRun run = new AppRun(false))
+            {
+                run.Run("tab Zone 1");
+                Assert.True(run.Shows("txtVolume", "-40.0"));
+                List<long> times = new List<long>();
+                Stopwatch watch = Stopwatch.StartNew();
+                Touch(run, "btnVolumeUp", MotionEventActions.Down);
+                while (watch.ElapsedMilliseconds < 1200)
+                {
+                    run.Host.Wait(5);
+                    for (int n = run.Sent("volume").Count; times.Count < n; )
+                    {
+                        times.Add(watch.ElapsedMilliseconds);
+                    }
+                }
+                Touch(run, "btnVolumeUp", MotionEventActions.Up);
+                run.Host.Wait(50);
+                int held = run.Sent("volume").Count;
+                run.Host.Wait(400);
+                Assert.Equal(held, run.Sent("volume").Count);
+
+                Assert.InRange(times[0], 0, 150);
+                Assert.InRange(times[1], 450, 700);
+                // Repeats every 0.1 s from then until the release at 1.2 s.
+                Assert.InRange(times.Count, 7, 10);
+                Assert.InRange((times.Last() - times[1]) / (times.Count - 2), 80, 130);
+
+                // The connection goes while held: the first failed repeat alerts once and ends it.
+                Touch(run, "btnVolumeUp", MotionEventActions.Down);
+                run.Host.Wait(650);
+                ((MiviLio.MiviLio)run.Host.Activity).HaltSubscribedDevices();
+                run.Run("wait 700");
+                int sent = run.Sent("volume").Count;
+                Assert.InRange(sent, held + 2, held + 4);
+                Assert.Equal("Send Command Error", Assert.Single(run.Host.Activity.Dialogs).Title);
+                run.Run("wait 300", "release btnVolumeUp");
+                Assert.Single(run.Host.Activity.Dialogs);
+                Assert.Equal(sent, run.Sent("volume").Count);
+            }
+        }
+
+        [Fact]
+        public void SliderSendsSetVolumeMappedOntoTheRangeAtMostOncePerTenthWhileDragging()
+        {
+            using (AppRun run = new AppRun(true))
+            {
+                run.Run("tab Zone 1");
+                Assert.True(run.Shows("txtInfoVolume", "-40.0"));
+                SeekBar slider = run.Host.Find<SeekBar>("Volume_Slider");
+                // -40 dB sits at (96 - 40) * 100 / 107 = 52.3 on the 0..100 slider.
+                Assert.Equal(52, slider.Progress);
+
+                Stopwatch watch = Stopwatch.StartNew();
+                Touch(run, "Volume_Slider", MotionEventActions.Down, 52);
+                for (int progress = 53; progress <= 100; progress++)
+                {
+                    run.Host.Wait(10);
+                    Touch(run, "Volume_Slider", MotionEventActions.Move, progress);
+                }
+                run.Host.Wait(20);
+                int dragged = run.Sent("set_volume").Count;
+                long elapsed = watch.ElapsedMilliseconds;
+                Touch(run, "Volume_Slider", MotionEventActions.Up, 100);
+                Assert.InRange(dragged, 3, elapsed / 100 + 2);
+                // The release sends where the thumb stopped, at once: 100 maps to 11 dB.
+                Assert.Contains("value=\"11\"", run.Sent("set_volume").Last());
+                Assert.True(run.Shows("txtInfoVolume", "11.0"));
+
+                run.Run("slide Volume_Slider 100 0");
+                Assert.Contains("value=\"-96\"", run.Sent("set_volume").Last());
+                Assert.True(run.Shows("txtInfoVolume", "-96.0"));
+
+                run.Processor.Set("volume", "-42.5");
+                Assert.True(run.Host.WaitFor(() => slider.Progress == 50));
+            }
+        }
+    }
+}
