@@ -126,10 +126,6 @@ namespace Remote.Tests
                 Assert.Equal("Tuner Blu-ray Cable Game Media CD TV Phono Aux", string.Join(" ", new[] { "btnTunerInput" }
                     .Concat(Enumerable.Range(1, 8).Select(i => "btnInput" + i)).Select(run.Text)));
                 Assert.Equal("input_color", Colour(run, "btnInput1"));
-                // Input 8 is not available on the processor.
-                Assert.False(Enabled(run, "btnInput8"));
-                Assert.Equal("button_unavailable_color", Colour(run, "btnInput8"));
-                Assert.True(Enabled(run, "btnInput7"));
 
                 run.Run("click btnInput3");
                 Assert.True(run.Shows("txtInfoInput", "Game"));
@@ -139,6 +135,10 @@ namespace Remote.Tests
                 Assert.True(run.Shows("txtInfoInput", "Media"));
                 Assert.Equal("input_color", Colour(run, "btnInput4"));
 
+                // The processor makes input 7 unavailable, and input 8 available under a new name.
+                run.Processor.Set("input_7", "Phono", false);
+                Assert.True(run.Host.WaitFor(() => !Enabled(run, "btnInput7")));
+                Assert.True(Enabled(run, "btnInput6"));
                 run.Processor.Set("input_8", "Turntable", true);
                 Assert.True(run.Shows("btnInput8", "Turntable"));
                 Assert.True(Enabled(run, "btnInput8"));

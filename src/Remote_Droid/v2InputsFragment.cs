@@ -351,8 +351,8 @@ namespace Remote_Droid
 	    }
 
 	    /// <summary>
-	    /// Per-button availability, reported with zone 1 power folded in; EnableButtons leaves it
-	    /// alone.
+	    /// Per-button availability; a later EnableButtons call overwrites it for all buttons at
+	    /// once.
 	    /// </summary>
 	    public bool Input1ButtonAvailable {
 		    get {return m_btnInput1.Enabled;}
@@ -418,6 +418,14 @@ namespace Remote_Droid
 			    if(m_btnTunerInput != null)
 				{
 			    	m_btnTunerInput.Enabled = m_enableButtons;
+			    	m_btnInput1.Enabled = m_enableButtons;
+					m_btnInput2.Enabled = m_enableButtons;
+					m_btnInput3.Enabled = m_enableButtons;
+					m_btnInput4.Enabled = m_enableButtons;
+					m_btnInput5.Enabled = m_enableButtons;
+					m_btnInput6.Enabled = m_enableButtons;
+					m_btnInput7.Enabled = m_enableButtons;
+					m_btnInput8.Enabled = m_enableButtons;
 					m_btnInputUp.Enabled = m_enableButtons;
 					m_btnInputDown.Enabled = m_enableButtons;	
 
@@ -432,10 +440,8 @@ namespace Remote_Droid
 	                        {
 		                    	if (pair.Value.Equals(m_currentInput)) 
 		                        	pair.Key.SetTextColor(Resources.GetColor(Resource.Color.input_color));
-		                    	else if (pair.Key.Enabled)
+		                    	else 
 		                        	pair.Key.SetTextColor(Resources.GetColor(Resource.Color.button_unselected_color));
-		                    	else
-		                        	pair.Key.SetTextColor(Resources.GetColor(Resource.Color.button_unavailable_color));
 							} else {
 		                        	pair.Key.SetTextColor(Resources.GetColor(Resource.Color.button_unavailable_color));
 		                    }
