@@ -61,11 +61,13 @@ namespace Launcher
         }
 
         /// <summary>
-        /// Runs the UI loop until nothing has been queued for settleMs.
+        /// Runs the UI loop until nothing has been queued for settleMs, or for 2 s at most while a
+        /// timer keeps queueing (a held button, a slider's throttle).
         /// </summary>
         public void Pump(int settleMs)
         {
-            while (Looper.RunPending(settleMs) > 0)
+            Stopwatch watch = Stopwatch.StartNew();
+            while (Looper.RunPending(settleMs) > 0 && watch.ElapsedMilliseconds < 2000)
             {
             }
         }
