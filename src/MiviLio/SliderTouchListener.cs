@@ -42,7 +42,7 @@ namespace MiviLio
                         isDragging = false;
 					    if (isWithinThumb(slider, e))
                         {
-                            result = true;
+                            result = false;
 					    }
                         else
                         {

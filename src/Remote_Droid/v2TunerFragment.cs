@@ -76,15 +76,13 @@ namespace Remote_Droid
 			m_dataFragment = (DataFragment)FragmentManager.FindFragmentByTag("dataFragment");
 			
 		    m_TunerView = inflater.Inflate(Resource.Layout.fragment_zone1_tuner, container, false);
-		        // The seek and tune button ids appear swapped relative to the field names; the
-		        // handlers below follow the field names.
 		        m_btnAmFm = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_pressbtnAMFM);
 		        m_btnChannelUp = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_fbtnChannelUp);
 		        m_btnChannelDown = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_btnChannelDown);
-		        m_btnSeekUp = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_fbtnFrequencyUp);
-		        m_btnSeekDown = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_btnFrequencyDown);
-		        m_btnTuneUp = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_fbtnSeekUp);
-		        m_btnTuneDown = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_btnSeekDown);
+		        m_btnSeekUp = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_fbtnSeekUp);
+		        m_btnSeekDown = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_btnSeekDown);
+		        m_btnTuneUp = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_fbtnFrequencyUp);
+		        m_btnTuneDown = m_TunerView.FindViewById<ImageButton>(Resource.Id.zone1_btnFrequencyDown);
 
 			// event handlers added here because all components are available
 			m_btnAmFm.Click +=
