@@ -61,13 +61,13 @@ namespace Launcher
         }
 
         /// <summary>
-        /// Runs the UI loop until nothing has been queued for settleMs, or for 2 s at most while a
-        /// timer keeps queueing (a held button, a slider's throttle).
+        /// Runs the UI loop until nothing has been queued for settleMs, or for 3 x settleMs at most
+        /// while a timer keeps queueing (a held button, a slider's throttle).
         /// </summary>
         public void Pump(int settleMs)
         {
             Stopwatch watch = Stopwatch.StartNew();
-            while (Looper.RunPending(settleMs) > 0 && watch.ElapsedMilliseconds < 2000)
+            while (Looper.RunPending(settleMs) > 0 && watch.ElapsedMilliseconds < 3 * settleMs)
             {
             }
         }
@@ -148,7 +148,7 @@ namespace Launcher
                     break;
                 case "wait":
                     Wait(int.Parse(arg));
-                    break;
+                    return string.Empty;
                 case "show":
                     Pump(100);
                     return Screen();
