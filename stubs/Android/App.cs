@@ -376,11 +376,6 @@ namespace Android.App
             m_manager = manager;
         }
 
-        internal bool IsEmpty
-        {
-            get { return m_ops.Count == 0; }
-        }
-
         public FragmentTransaction Add(Fragment fragment, string tag)
         {
             m_ops.Add(() => m_manager.Add(fragment, 0, tag));
@@ -456,20 +451,17 @@ namespace Android.App
 
         public void SelectTab(Tab tab)
         {
-            FragmentTransaction ft = m_activity.FragmentManager.BeginTransaction();
             if (SelectedTab == tab)
             {
-                tab.Raise(2, ft);
+                return;
             }
-            else
+            FragmentTransaction ft = m_activity.FragmentManager.BeginTransaction();
+            if (SelectedTab != null)
             {
-                if (SelectedTab != null)
-                {
-                    SelectedTab.Raise(1, ft);
-                }
-                SelectedTab = tab;
-                tab.Raise(0, ft);
+                SelectedTab.Raise(false, ft);
             }
+            SelectedTab = tab;
+            tab.Raise(true, ft);
             ft.Commit();
         }
 
@@ -496,8 +488,6 @@ namespace Android.App
 
             public event EventHandler<TabEventArgs> TabUnselected;
 
-            public event EventHandler<TabEventArgs> TabReselected;
-
             public string Text { get; private set; }
 
             public Tab SetText(string text)
@@ -512,11 +502,11 @@ namespace Android.App
             }
 
             /// <summary>
-            /// Raises TabSelected (0), TabUnselected (1) or TabReselected (2).
+            /// Raises TabSelected or TabUnselected.
             /// </summary>
-            internal void Raise(int which, FragmentTransaction ft)
+            internal void Raise(bool selected, FragmentTransaction ft)
             {
-                EventHandler<TabEventArgs> handler = which == 0 ? TabSelected : which == 1 ? TabUnselected : TabReselected;
+                EventHandler<TabEventArgs> handler = selected ? TabSelected : TabUnselected;
                 if (handler != null)
                 {
                     handler(this, new TabEventArgs(ft));

@@ -209,12 +209,10 @@ namespace Android.OS
 
         public void PutInt(string key, int value) { m_values[key] = value; }
         public void PutString(string key, string value) { m_values[key] = value; }
-        public void PutBoolean(string key, bool value) { m_values[key] = value; }
 
         public int GetInt(string key) { return GetInt(key, 0); }
         public int GetInt(string key, int defaultValue) { object v; return m_values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
         public string GetString(string key) { object v; return m_values.TryGetValue(key, out v) ? v as string : null; }
-        public bool GetBoolean(string key) { object v; return m_values.TryGetValue(key, out v) && v is bool && (bool)v; }
     }
 
     /// <summary>

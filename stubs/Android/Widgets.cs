@@ -141,7 +141,7 @@ namespace Android.Widget
                 EventHandler<ProgressChangedEventArgs> changed = ProgressChanged;
                 if (changed != null)
                 {
-                    changed(this, new ProgressChangedEventArgs(this, value, fromUser));
+                    changed(this, new ProgressChangedEventArgs(fromUser));
                 }
             }
         }
@@ -199,7 +199,7 @@ namespace Android.Widget
             EventHandler<StartTrackingTouchEventArgs> start = StartTrackingTouch;
             if (start != null)
             {
-                start(this, new StartTrackingTouchEventArgs(this));
+                start(this, new StartTrackingTouchEventArgs());
             }
         }
 
@@ -209,34 +209,26 @@ namespace Android.Widget
             EventHandler<StopTrackingTouchEventArgs> stop = StopTrackingTouch;
             if (stop != null)
             {
-                stop(this, new StopTrackingTouchEventArgs(this));
+                stop(this, new StopTrackingTouchEventArgs());
             }
         }
 
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
+            public ProgressChangedEventArgs(bool fromUser)
             {
-                SeekBar = seekBar;
-                Progress = progress;
                 FromUser = fromUser;
             }
 
-            public SeekBar SeekBar { get; private set; }
-            public int Progress { get; private set; }
             public bool FromUser { get; private set; }
         }
 
         public class StartTrackingTouchEventArgs : EventArgs
         {
-            public StartTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
-            public SeekBar SeekBar { get; private set; }
         }
 
         public class StopTrackingTouchEventArgs : EventArgs
         {
-            public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
-            public SeekBar SeekBar { get; private set; }
         }
     }
 
@@ -251,18 +243,12 @@ namespace Android.Widget
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemSelectedEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; private set; }
-            public View View { get; private set; }
             public int Position { get; private set; }
-            public long Id { get; private set; }
         }
     }
 
@@ -349,7 +335,7 @@ namespace Android.Widget
                 EventHandler<ItemSelectedEventArgs> selected = ItemSelected;
                 if (m_selected != InvalidPosition && selected != null)
                 {
-                    selected(this, new ItemSelectedEventArgs(this, null, m_selected, m_selected));
+                    selected(this, new ItemSelectedEventArgs(m_selected));
                 }
             });
         }
