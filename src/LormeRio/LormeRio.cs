@@ -54,7 +54,7 @@ namespace LormeRio
     /// Link-level address (AF_LINK): index, type and the name, address and selector lengths, then
     /// sdl_data holding the interface name followed by the hardware address.
     /// </summary>
-    internal class sockaddr_dl
+    internal struct sockaddr_dl
     {
         public byte sdl_len;
         public byte sdl_family;
