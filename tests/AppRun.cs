@@ -4,6 +4,7 @@ namespace Remote.Tests
     using System.Collections.Generic;
     using System.Linq;
     using System.Net;
+    using Android.Views;
     using Android.Widget;
     using Device;
     using Launcher;
@@ -53,6 +54,24 @@ namespace Remote.Tests
         public string Text(string idName)
         {
             return Host.Find<TextView>(idName).Text;
+        }
+
+        /// <summary>
+        /// The name in colors.xml of a view's text colour.
+        /// </summary>
+        public string Colour(string idName)
+        {
+            return Host.Activity.Resources.GetColorName(Host.Find<TextView>(idName).TextColor.Value);
+        }
+
+        /// <summary>
+        /// A touch on a view, on a slider at a progress value, straight to the view without the
+        /// typed lines' settling wait.
+        /// </summary>
+        public static void Touch(View view, MotionEventActions action, int progress = 0)
+        {
+            SeekBar bar = view as SeekBar;
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, bar == null ? 5 : bar.PositionOf(progress), SeekBar.TrackHeight / 2, 0));
         }
 
         /// <summary>

@@ -17,11 +17,6 @@ namespace Remote.Tests
             return host.Activity.Resources.GetColorName(view.TextColor.Value);
         }
 
-        private static void Touch(View view, MotionEventActions action, float x)
-        {
-            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, x, SeekBar.TrackHeight / 2, 0));
-        }
-
         [Fact]
         public void TextButtonColoursFollowHiddenHighlightedAndDisabled()
         {
@@ -57,14 +52,14 @@ namespace Remote.Tests
             {
                 NoSkipSeekBar bar = new NoSkipSeekBar(host.Activity, null);
                 bar.Progress = 50;
-                Touch(bar, MotionEventActions.Down, bar.PositionOf(10));
-                Touch(bar, MotionEventActions.Move, bar.PositionOf(20));
-                Touch(bar, MotionEventActions.Up, bar.PositionOf(20));
+                AppRun.Touch(bar, MotionEventActions.Down, 10);
+                AppRun.Touch(bar, MotionEventActions.Move, 20);
+                AppRun.Touch(bar, MotionEventActions.Up, 20);
                 Assert.Equal(50, bar.Progress);
 
-                Touch(bar, MotionEventActions.Down, bar.PositionOf(50));
-                Touch(bar, MotionEventActions.Move, bar.PositionOf(75));
-                Touch(bar, MotionEventActions.Up, bar.PositionOf(75));
+                AppRun.Touch(bar, MotionEventActions.Down, 50);
+                AppRun.Touch(bar, MotionEventActions.Move, 75);
+                AppRun.Touch(bar, MotionEventActions.Up, 75);
                 Assert.Equal(75, bar.Progress);
             }
         }
@@ -77,14 +72,14 @@ namespace Remote.Tests
                 SeekBar bar = new SeekBar(host.Activity, null);
                 bar.SetOnTouchListener(new SliderTouchListener());
                 bar.Progress = 50;
-                Touch(bar, MotionEventActions.Down, bar.PositionOf(90));
-                Touch(bar, MotionEventActions.Move, bar.PositionOf(80));
-                Touch(bar, MotionEventActions.Up, bar.PositionOf(80));
+                AppRun.Touch(bar, MotionEventActions.Down, 90);
+                AppRun.Touch(bar, MotionEventActions.Move, 80);
+                AppRun.Touch(bar, MotionEventActions.Up, 80);
                 Assert.Equal(50, bar.Progress);
 
-                Touch(bar, MotionEventActions.Down, bar.PositionOf(50));
-                Touch(bar, MotionEventActions.Move, bar.PositionOf(30));
-                Touch(bar, MotionEventActions.Up, bar.PositionOf(30));
+                AppRun.Touch(bar, MotionEventActions.Down, 50);
+                AppRun.Touch(bar, MotionEventActions.Move, 30);
+                AppRun.Touch(bar, MotionEventActions.Up, 30);
                 Assert.Equal(30, bar.Progress);
             }
         }

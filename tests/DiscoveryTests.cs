@@ -72,7 +72,7 @@ namespace Remote.Tests
                 Assert.True(run.Shows("txtVolume", "-30.0"));
                 run.Run("tab Main", "pick devicePicker Theater", "tab Zone 1");
                 Assert.True(run.Shows("txtVolume", "-40.0"));
-                Assert.Single(first.Received.Where(p => p.Contains("<prirovoSubscription>")));
+                Assert.Single(first.Received, p => p.Contains("<prirovoSubscription>"));
                 Assert.Contains(first.Received, p => p.Contains("<prirovoUpdate>") && p.Contains("<selected_mode />"));
 
                 second.Set("volume", "-10.0");

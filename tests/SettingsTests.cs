@@ -14,15 +14,10 @@ namespace Remote.Tests
         static readonly string[] s_directModes = { "btn_mode_auto", "btn_mode_stereo", "btn_mode_all_stereo", "btn_mode_surround",
             "btn_mode_direct", "btn_mode_dolby", "btn_mode_dts", "btn_mode_ref_stereo", "btn_mode_movie", "btn_mode_music" };
 
-        static string Colour(AppRun run, string idName)
-        {
-            return run.Host.Activity.Resources.GetColorName(run.Host.Find<TextView>(idName).TextColor.Value);
-        }
-
         /// <summary>Waits until a view shows in this colour; tells whether it did.</summary>
         static bool Colours(AppRun run, string idName, string colour)
         {
-            return run.Host.WaitFor(() => Colour(run, idName) == colour, 3000);
+            return run.Host.WaitFor(() => run.Colour(idName) == colour, 3000);
         }
 
         /// <summary>
@@ -35,7 +30,7 @@ namespace Remote.Tests
             int[] progress = { from, (from + to) / 2, to, to };
             for (int i = 0; i < actions.Length; i++)
             {
-                bar.DispatchTouchEvent(MotionEvent.Obtain(0, 0, actions[i], bar.PositionOf(progress[i]), SeekBar.TrackHeight / 2, 0));
+                AppRun.Touch(bar, actions[i], progress[i]);
             }
         }
 
@@ -103,17 +98,17 @@ namespace Remote.Tests
                 run.Run("click btn_mode_up");
                 Assert.True(run.Shows("txt_mode", "Stereo"));
                 Assert.True(Colours(run, "btn_mode_stereo", "text_highlighted"));
-                Assert.Equal("text_normal", Colour(run, "btn_mode_auto"));
+                Assert.Equal("text_normal", run.Colour("btn_mode_auto"));
                 run.Run("click btn_mode_down");
                 Assert.True(run.Shows("txt_mode", "Auto"));
                 Assert.Equal(new[] { "1", "-1" }, run.Sent("mode").Select(p => p.Contains("value=\"1\"") ? "1" : "-1"));
 
                 run.Run("click btn_music");
                 Assert.True(Colours(run, "btn_mode_music", "text_highlighted"));
-                Assert.Equal("text_normal", Colour(run, "btn_mode_movie"));
+                Assert.Equal("text_normal", run.Colour("btn_mode_movie"));
                 run.Run("click btn_mode_movie");
                 Assert.True(Colours(run, "btn_mode_movie", "text_highlighted"));
-                Assert.Equal("text_normal", Colour(run, "btn_mode_music"));
+                Assert.Equal("text_normal", run.Colour("btn_mode_music"));
             }
         }
 
@@ -177,10 +172,10 @@ namespace Remote.Tests
                 Assert.True(Colours(run, "btnPreset1", "input_color"));
                 run.Run("click btnDirac");
                 Assert.True(Colours(run, "btnDirac", "input_color"));
-                Assert.Equal("button_unselected_color", Colour(run, "btnPreset1"));
+                Assert.Equal("button_unselected_color", run.Colour("btnPreset1"));
                 run.Run("click btnPreset2");
                 Assert.True(Colours(run, "btnPreset2", "input_color"));
-                Assert.Equal("button_unselected_color", Colour(run, "btnDirac"));
+                Assert.Equal("button_unselected_color", run.Colour("btnDirac"));
                 Assert.Single(run.Sent("dirac"));
             }
         }

@@ -24,20 +24,6 @@ namespace Remote.Tests
             return run.Host.Find<ImageButton>(idName).ImageResource;
         }
 
-        private static string Colour(AppRun run, string idName)
-        {
-            return run.Host.Activity.Resources.GetColorName(run.Host.Find<TextView>(idName).TextColor.Value);
-        }
-
-        /// <summary>
-        /// A touch on a view (on a slider, at a progress), without the typed lines' settling wait.
-        /// </summary>
-        private static void Touch(AppRun run, string idName, MotionEventActions action, int progress = 0)
-        {
-            SeekBar bar = run.Host.Find<View>(idName) as SeekBar;
-            run.Host.Find<View>(idName).DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, bar == null ? 5 : bar.PositionOf(progress), 5, 0));
-        }
-
         [Fact]
         public void PowerButtonSendsFromTheReportedStateAndZone1FollowsIt()
         {
@@ -125,15 +111,15 @@ namespace Remote.Tests
                 Assert.True(run.Shows("txtInfoInput", "Blu-ray"));
                 Assert.Equal("Tuner Blu-ray Cable Game Media CD TV Phono Aux", string.Join(" ", new[] { "btnTunerInput" }
                     .Concat(Enumerable.Range(1, 8).Select(i => "btnInput" + i)).Select(run.Text)));
-                Assert.Equal("input_color", Colour(run, "btnInput1"));
+                Assert.Equal("input_color", run.Colour("btnInput1"));
 
                 run.Run("click btnInput3");
                 Assert.True(run.Shows("txtInfoInput", "Game"));
-                Assert.Equal("input_color", Colour(run, "btnInput3"));
-                Assert.Equal("button_unselected_color", Colour(run, "btnInput1"));
+                Assert.Equal("input_color", run.Colour("btnInput3"));
+                Assert.Equal("button_unselected_color", run.Colour("btnInput1"));
                 run.Run("click btnInputUp");
                 Assert.True(run.Shows("txtInfoInput", "Media"));
-                Assert.Equal("input_color", Colour(run, "btnInput4"));
+                Assert.Equal("input_color", run.Colour("btnInput4"));
 
                 // The processor makes input 7 unavailable, and input 8 available under a new name.
                 run.Processor.Set("input_7", "Phono", false);
@@ -144,7 +130,7 @@ namespace Remote.Tests
                 Assert.True(Enabled(run, "btnInput8"));
                 run.Run("click btnInput8");
                 Assert.True(run.Shows("txtInfoInput", "Turntable"));
-                Assert.Equal("input_color", Colour(run, "btnInput8"));
+                Assert.Equal("input_color", run.Colour("btnInput8"));
             }
         }
 
@@ -179,7 +165,7 @@ namespace Remote.Tests
                 Assert.True(run.Shows("txtVolume", "-40.0"));
                 List<long> times = new List<long>();
                 Stopwatch watch = Stopwatch.StartNew();
-                Touch(run, "btnVolumeUp", MotionEventActions.Down);
+                AppRun.Touch(run.Host.Find<View>("btnVolumeUp"), MotionEventActions.Down);
                 while (watch.ElapsedMilliseconds < 1200)
                 {
                     run.Host.Wait(5);
@@ -188,7 +174,7 @@ namespace Remote.Tests
                         times.Add(watch.ElapsedMilliseconds);
                     }
                 }
-                Touch(run, "btnVolumeUp", MotionEventActions.Up);
+                AppRun.Touch(run.Host.Find<View>("btnVolumeUp"), MotionEventActions.Up);
                 run.Host.Wait(50);
                 int held = run.Sent("volume").Count;
                 run.Host.Wait(400);
@@ -201,7 +187,7 @@ namespace Remote.Tests
                 Assert.InRange((times.Last() - times[1]) / (times.Count - 2), 80, 130);
 
                 // The connection goes while held: the first failed repeat alerts once and ends it.
-                Touch(run, "btnVolumeUp", MotionEventActions.Down);
+                AppRun.Touch(run.Host.Find<View>("btnVolumeUp"), MotionEventActions.Down);
                 run.Host.Wait(650);
                 ((MiviLio.MiviLio)run.Host.Activity).HaltSubscribedDevices();
                 run.Run("wait 700");
@@ -226,16 +212,16 @@ namespace Remote.Tests
                 Assert.Equal(52, slider.Progress);
 
                 Stopwatch watch = Stopwatch.StartNew();
-                Touch(run, "Volume_Slider", MotionEventActions.Down, 52);
+                AppRun.Touch(run.Host.Find<View>("Volume_Slider"), MotionEventActions.Down, 52);
                 for (int progress = 53; progress <= 100; progress++)
                 {
                     run.Host.Wait(10);
-                    Touch(run, "Volume_Slider", MotionEventActions.Move, progress);
+                    AppRun.Touch(run.Host.Find<View>("Volume_Slider"), MotionEventActions.Move, progress);
                 }
                 run.Host.Wait(20);
                 int dragged = run.Sent("set_volume").Count;
                 long elapsed = watch.ElapsedMilliseconds;
-                Touch(run, "Volume_Slider", MotionEventActions.Up, 100);
+                AppRun.Touch(run.Host.Find<View>("Volume_Slider"), MotionEventActions.Up, 100);
                 Assert.InRange(dragged, 3, elapsed / 100 + 2);
                 // The release sends where the thumb stopped, at once: 100 maps to 11 dB.
                 Assert.Contains("value=\"11\"", run.Sent("set_volume").Last());

@@ -16,11 +16,6 @@ namespace Remote.Tests
             return run.Host.Activity.Resources.GetResourceEntryName(run.Host.Find<ImageButton>(idName).ImageResource, "Drawable");
         }
 
-        private static void Touch(SeekBar bar, MotionEventActions action, int progress)
-        {
-            bar.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, bar.PositionOf(progress), SeekBar.TrackHeight / 2, 0));
-        }
-
         private static void Click(AppRun run, string idName, string showId, string text)
         {
             run.Run("click " + idName);
@@ -54,10 +49,10 @@ namespace Remote.Tests
                     {
                         // A quick drag from the thumb: the release sends the last position the throttle held back.
                         SeekBar bar = run.Host.Find<SeekBar>("SliderVolume");
-                        Touch(bar, MotionEventActions.Down, 43);
-                        Touch(bar, MotionEventActions.Move, 60);
-                        Touch(bar, MotionEventActions.Move, 70);
-                        Touch(bar, MotionEventActions.Up, 70);
+                        AppRun.Touch(bar, MotionEventActions.Down, 43);
+                        AppRun.Touch(bar, MotionEventActions.Move, 60);
+                        AppRun.Touch(bar, MotionEventActions.Move, 70);
+                        AppRun.Touch(bar, MotionEventActions.Up, 70);
                         Assert.True(run.Shows(id[6], "-21.0"));
                         Assert.Contains("value=\"-21.1\"", run.Sent("zone2_set_volume").Last());
                     }
