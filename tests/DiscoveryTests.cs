@@ -47,13 +47,34 @@ namespace Remote.Tests
         }
 
         [Fact]
+        public void WhenTheSelectedProcessorIsGoneRefreshLeavesNoneSelectedAndTapsSendNothing()
+        {
+            using (AppRun run = new AppRun(false))
+            {
+                run.Run("tab Zone 1");
+                Assert.True(run.Shows("txtVolume", "-40.0"));
+                run.Run("tab Main");
+                run.Processor.Stop();
+                run.Run("click buttonRefresh");
+                Assert.Equal(string.Empty, Entries(run.Host));
+                // Back on the network but not discovered again: it must get nothing.
+                run.Processor.Start();
+                int packets = run.Processor.Received.Count;
+                run.Run("tab Zone 1", "click btnPowerOn");
+                run.Host.Wait(300);
+                Assert.Empty(run.Host.Activity.Dialogs);
+                Assert.Equal(packets, run.Processor.Received.Count);
+            }
+        }
+
+        [Fact]
         public void SelectedProcessorsValuesShowAndFollowItsNotifications()
         {
             using (AppRun run = new AppRun(false))
             {
                 run.Run("tab Zone 1");
                 Assert.True(run.Shows("txtVolume", "-40.0"));
-                Assert.Equal("Blu-ray", run.Text("txtInput"));
+                Assert.True(run.Shows("txtInput", "Blu-ray"));
                 run.Processor.Set("volume", "-20.5");
                 Assert.True(run.Shows("txtVolume", "-20.5"));
             }

@@ -954,6 +954,9 @@ namespace MiviLio
 				}
 				m_currentDevice.Remote.StartThreads ();
 				SetControlVersion (m_currentDevice.ControlVersion);
+			} else {
+				// with no device found, nothing is selected
+				m_selectedTarget = null;
 			}
 		}
 
