@@ -65,6 +65,14 @@ namespace Remote.Tests
         }
 
         /// <summary>
+        /// Waits until a view shows its text in this colour; tells whether it did.
+        /// </summary>
+        public bool Colours(string idName, string colour)
+        {
+            return Host.WaitFor(() => Colour(idName) == colour, 3000);
+        }
+
+        /// <summary>
         /// A touch on a view, on a slider at a progress value, straight to the view without the
         /// typed lines' settling wait.
         /// </summary>

@@ -101,13 +101,13 @@ namespace Remote.Tests
                 using (UdpClient good = Bind("127.0.0.2", 0))
                 using (UdpClient bad = Bind("127.0.0.3", 0))
                 {
-                    Reply(good, "<prirovoPing><model>XMC-2</model><name>Den</name><control><version>1.0</version>" +
+                    Reply(good, "<prirovoPing><model>Model-2</model><name>Den</name><control><version>1.0</version>" +
                         "<controlPort>7002</controlPort><notifyPort>7003</notifyPort><infoPort>7004</infoPort></control></prirovoPing>", app);
                     Reply(bad, "<prirovoPing><name>Hall</name><control><controlPort>seven</controlPort></control></prirovoPing>", app);
                     List<PrirovoDevice> devices = ping.Result;
                     PrirovoDevice device = Assert.Single(devices);
                     Assert.Equal("Den", device.Name);
-                    Assert.Equal("XMC-2", device.Model);
+                    Assert.Equal("Model-2", device.Model);
                     Assert.Equal("1.0", device.ControlVersion);
                     Assert.Equal(IPAddress.Parse("127.0.0.2"), device.Address);
                     Assert.Equal(new[] { 7002, 7003, 7004 }, new[] { device.ControlPort, device.NotifyPort, device.InfoPort });

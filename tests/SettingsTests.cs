@@ -14,12 +14,6 @@ namespace Remote.Tests
         static readonly string[] s_directModes = { "btn_mode_auto", "btn_mode_stereo", "btn_mode_all_stereo", "btn_mode_surround",
             "btn_mode_direct", "btn_mode_dolby", "btn_mode_dts", "btn_mode_ref_stereo", "btn_mode_movie", "btn_mode_music" };
 
-        /// <summary>Waits until a view shows in this colour; tells whether it did.</summary>
-        static bool Colours(AppRun run, string idName, string colour)
-        {
-            return run.Host.WaitFor(() => run.Colour(idName) == colour, 3000);
-        }
-
         /// <summary>
         /// A quick drag from the thumb: a down, a move halfway, a move to the end and the lift,
         /// all within one throttle period, so only the release can send the end value.
@@ -69,7 +63,7 @@ namespace Remote.Tests
 
                 run.Run("click trim_Subwoofer_up_btn");
                 Assert.True(run.Shows("txt_Subwoofer_Volume", step));
-                Assert.Equal(stepProgress, subwoofer.Progress);
+                Assert.True(run.Host.WaitFor(() => subwoofer.Progress == stepProgress, 3000));
 
                 Flick(center, 50, 75);
                 Assert.True(run.Shows("txt_Center_Volume", "6.0"));
@@ -80,8 +74,7 @@ namespace Remote.Tests
                 Assert.True(run.Host.WaitFor(() => back.Progress == 25, 3000));
                 run.Processor.Set("back", "None");
                 Assert.True(run.Shows("txt_Backs_Volume", "None"));
-                Assert.Equal(50, back.Progress);
-                Assert.False(back.Enabled);
+                Assert.True(run.Host.WaitFor(() => back.Progress == 50 && !back.Enabled, 3000));
                 run.Run("slide sliderVolume_Back 50 75");
                 Assert.Equal(50, back.Progress);
                 Assert.Empty(run.Sent("back_trim_set"));
@@ -97,18 +90,18 @@ namespace Remote.Tests
                 Assert.True(run.Shows("txt_mode", "Auto"));
                 run.Run("click btn_mode_up");
                 Assert.True(run.Shows("txt_mode", "Stereo"));
-                Assert.True(Colours(run, "btn_mode_stereo", "text_highlighted"));
-                Assert.Equal("text_normal", run.Colour("btn_mode_auto"));
+                Assert.True(run.Colours("btn_mode_stereo", "text_highlighted"));
+                Assert.True(run.Colours("btn_mode_auto", "text_normal"));
                 run.Run("click btn_mode_down");
                 Assert.True(run.Shows("txt_mode", "Auto"));
                 Assert.Equal(new[] { "1", "-1" }, run.Sent("mode").Select(p => p.Contains("value=\"1\"") ? "1" : "-1"));
 
                 run.Run("click btn_music");
-                Assert.True(Colours(run, "btn_mode_music", "text_highlighted"));
-                Assert.Equal("text_normal", run.Colour("btn_mode_movie"));
+                Assert.True(run.Colours("btn_mode_music", "text_highlighted"));
+                Assert.True(run.Colours("btn_mode_movie", "text_normal"));
                 run.Run("click btn_mode_movie");
-                Assert.True(Colours(run, "btn_mode_movie", "text_highlighted"));
-                Assert.Equal("text_normal", run.Colour("btn_mode_music"));
+                Assert.True(run.Colours("btn_mode_movie", "text_highlighted"));
+                Assert.True(run.Colours("btn_mode_music", "text_normal"));
             }
         }
 
@@ -130,13 +123,12 @@ namespace Remote.Tests
                 TextButton dolby = run.Host.Find<TextButton>("btn_mode_dolby");
                 TextButton dts = run.Host.Find<TextButton>("btn_mode_dts");
                 // A Dolby stream allows no dts mode, a DTS stream no Dolby mode.
-                Assert.True(dolby.Enabled);
-                Assert.False(dts.Enabled);
+                Assert.True(run.Host.WaitFor(() => dolby.Enabled && !dts.Enabled, 3000));
                 run.Processor.Set("source", "Media");
                 Assert.True(run.Host.WaitFor(() => dts.Enabled && !dolby.Enabled, 3000));
                 run.Run("click btn_mode_dts");
                 Assert.True(run.Shows("txt_mode", "dts"));
-                Assert.True(Colours(run, "btn_mode_dts", "text_highlighted"));
+                Assert.True(run.Colours("btn_mode_dts", "text_highlighted"));
             }
         }
 
@@ -169,13 +161,13 @@ namespace Remote.Tests
             using (AppRun run = new AppRun(true))
             {
                 run.Run("tab Zone 1", "click btnv2MenuPresets");
-                Assert.True(Colours(run, "btnPreset1", "input_color"));
+                Assert.True(run.Colours("btnPreset1", "input_color"));
                 run.Run("click btnDirac");
-                Assert.True(Colours(run, "btnDirac", "input_color"));
-                Assert.Equal("button_unselected_color", run.Colour("btnPreset1"));
+                Assert.True(run.Colours("btnDirac", "input_color"));
+                Assert.True(run.Colours("btnPreset1", "button_unselected_color"));
                 run.Run("click btnPreset2");
-                Assert.True(Colours(run, "btnPreset2", "input_color"));
-                Assert.Equal("button_unselected_color", run.Colour("btnDirac"));
+                Assert.True(run.Colours("btnPreset2", "input_color"));
+                Assert.True(run.Colours("btnDirac", "button_unselected_color"));
                 Assert.Single(run.Sent("dirac"));
             }
         }

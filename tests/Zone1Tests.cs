@@ -38,19 +38,19 @@ namespace Remote.Tests
                     int off = tablet ? Resource.Drawable.button_power_off : Resource.Drawable.PowerOffBtn;
                     run.Run("tab Zone 1");
                     Assert.True(run.Shows(volume, "-40.0"));
-                    Assert.Equal(on, Image(run, power));
+                    Assert.True(run.Host.WaitFor(() => Image(run, power) == on));
 
                     run.Run("click " + power);
                     Assert.True(run.Shows(volume, string.Empty));
                     Assert.Single(run.Sent("power_off"));
-                    Assert.Equal(off, Image(run, power));
-                    Assert.All(controls, c => Assert.False(Enabled(run, c), c));
+                    Assert.True(run.Host.WaitFor(() => Image(run, power) == off));
+                    Assert.True(run.Host.WaitFor(() => controls.All(c => !Enabled(run, c))));
                     Assert.True(Enabled(run, power));
 
                     run.Run("click " + power);
                     Assert.True(run.Shows(volume, "-40.0"));
-                    Assert.Equal(on, Image(run, power));
-                    Assert.All(controls, c => Assert.True(Enabled(run, c), c));
+                    Assert.True(run.Host.WaitFor(() => Image(run, power) == on));
+                    Assert.True(run.Host.WaitFor(() => controls.All(c => Enabled(run, c))));
 
                     // Switched off on the processor itself: the button follows the report.
                     run.Processor.Set("power", "Off");
@@ -79,15 +79,15 @@ namespace Remote.Tests
             {
                 run.Run("tab Zone 1", "click Volume_Up");
                 Assert.True(run.Shows("txtInfoVolume", "-39.0"));
-                Assert.Equal(Resource.Drawable.unmute_button, Image(run, "Mute"));
+                Assert.True(run.Host.WaitFor(() => Image(run, "Mute") == Resource.Drawable.unmute_button));
                 run.Run("slide Volume_Slider 53 80");
                 Assert.True(run.Shows("txtInfoVolume", "-10.5"));
                 run.Run("click Mute");
                 Assert.True(run.Shows("txtInfoVolume", "Mute"));
-                Assert.Equal(Resource.Drawable.mute_button, Image(run, "Mute"));
+                Assert.True(run.Host.WaitFor(() => Image(run, "Mute") == Resource.Drawable.mute_button));
                 run.Run("click Mute");
                 Assert.True(run.Shows("txtInfoVolume", "-10.5"));
-                Assert.Equal(Resource.Drawable.unmute_button, Image(run, "Mute"));
+                Assert.True(run.Host.WaitFor(() => Image(run, "Mute") == Resource.Drawable.unmute_button));
             }
         }
 
@@ -109,17 +109,17 @@ namespace Remote.Tests
             {
                 run.Run("tab Zone 1");
                 Assert.True(run.Shows("txtInfoInput", "Blu-ray"));
-                Assert.Equal("Tuner Blu-ray Cable Game Media CD TV Phono Aux", string.Join(" ", new[] { "btnTunerInput" }
-                    .Concat(Enumerable.Range(1, 8).Select(i => "btnInput" + i)).Select(run.Text)));
-                Assert.Equal("input_color", run.Colour("btnInput1"));
+                string[] names = "Tuner Blu-ray Cable Game Media CD TV Phono Aux".Split(' ');
+                Assert.All(Enumerable.Range(0, 9), i => Assert.True(run.Shows(i == 0 ? "btnTunerInput" : "btnInput" + i, names[i])));
+                Assert.True(run.Colours("btnInput1", "input_color"));
 
                 run.Run("click btnInput3");
                 Assert.True(run.Shows("txtInfoInput", "Game"));
-                Assert.Equal("input_color", run.Colour("btnInput3"));
-                Assert.Equal("button_unselected_color", run.Colour("btnInput1"));
+                Assert.True(run.Colours("btnInput3", "input_color"));
+                Assert.True(run.Colours("btnInput1", "button_unselected_color"));
                 run.Run("click btnInputUp");
                 Assert.True(run.Shows("txtInfoInput", "Media"));
-                Assert.Equal("input_color", run.Colour("btnInput4"));
+                Assert.True(run.Colours("btnInput4", "input_color"));
 
                 // The processor makes input 7 unavailable, and input 8 available under a new name.
                 run.Processor.Set("input_7", "Phono", false);
@@ -127,10 +127,10 @@ namespace Remote.Tests
                 Assert.True(Enabled(run, "btnInput6"));
                 run.Processor.Set("input_8", "Turntable", true);
                 Assert.True(run.Shows("btnInput8", "Turntable"));
-                Assert.True(Enabled(run, "btnInput8"));
+                Assert.True(run.Host.WaitFor(() => Enabled(run, "btnInput8")));
                 run.Run("click btnInput8");
                 Assert.True(run.Shows("txtInfoInput", "Turntable"));
-                Assert.Equal("input_color", run.Colour("btnInput8"));
+                Assert.True(run.Colours("btnInput8", "input_color"));
             }
         }
 
@@ -209,7 +209,7 @@ namespace Remote.Tests
                 Assert.True(run.Shows("txtInfoVolume", "-40.0"));
                 SeekBar slider = run.Host.Find<SeekBar>("Volume_Slider");
                 // -40 dB sits at (96 - 40) * 100 / 107 = 52.3 on the 0..100 slider.
-                Assert.Equal(52, slider.Progress);
+                Assert.True(run.Host.WaitFor(() => slider.Progress == 52));
 
                 Stopwatch watch = Stopwatch.StartNew();
                 AppRun.Touch(run.Host.Find<View>("Volume_Slider"), MotionEventActions.Down, 52);

@@ -38,9 +38,9 @@ namespace Remote.Tests
                     Assert.False(run.Host.Find<ImageButton>(id[3]).Enabled);
 
                     Click(run, id[0], id[6], "-50.0");
-                    Assert.Equal("Tuner", run.Text(id[5]));
-                    Assert.Equal(tablet ? "ic_zone2_on_b" : "radioz2on", Image(run, id[0]));
-                    Assert.True(run.Host.Find<ImageButton>(id[3]).Enabled);
+                    Assert.True(run.Shows(id[5], "Tuner"));
+                    Assert.True(run.Host.WaitFor(() => Image(run, id[0]) == (tablet ? "ic_zone2_on_b" : "radioz2on")));
+                    Assert.True(run.Host.WaitFor(() => run.Host.Find<ImageButton>(id[3]).Enabled));
                     Click(run, id[1], id[5], "Blu-ray");
                     Click(run, id[2], id[5], "Tuner");
                     Click(run, id[3], id[6], "-49.0");
@@ -58,7 +58,7 @@ namespace Remote.Tests
                     }
                     Click(run, id[0], id[6], string.Empty);
                     Assert.Equal("Off", run.Processor.Get("zone2_power"));
-                    Assert.Equal(tablet ? "ic_zone2_off" : "radioz2off", Image(run, id[0]));
+                    Assert.True(run.Host.WaitFor(() => Image(run, id[0]) == (tablet ? "ic_zone2_off" : "radioz2off")));
                 }
             }
         }
@@ -79,9 +79,9 @@ namespace Remote.Tests
                     Assert.True(run.Shows(id[7], "98.5 MHz"));
 
                     Click(run, id[0], id[7], "1010 kHz");
-                    Assert.True(!tablet || Image(run, id[0]) == "zone1_screen_radio_glyph_AM");
+                    Assert.True(!tablet || run.Host.WaitFor(() => Image(run, id[0]) == "zone1_screen_radio_glyph_AM"));
                     Click(run, id[0], id[7], "98.5 MHz");
-                    Assert.True(!tablet || Image(run, id[0]) == "zone1_screen_radio_glyph_FM");
+                    Assert.True(!tablet || run.Host.WaitFor(() => Image(run, id[0]) == "zone1_screen_radio_glyph_FM"));
                     Click(run, id[3], id[7], "101.1 MHz");
                     Click(run, id[4], id[7], "98.5 MHz");
                     Click(run, id[5], id[7], "98.6 MHz");
@@ -114,7 +114,7 @@ namespace Remote.Tests
                 Assert.Equal(string.Empty, run.Text("txtZ2Volume"));
                 run.Processor.Set("zone2_power", "On");
                 Assert.True(run.Shows("txtZ2Volume", "-30.0"));
-                Assert.Equal("Tuner", run.Text("txtZ2Input"));
+                Assert.True(run.Shows("txtZ2Input", "Tuner"));
 
                 // Zone 1 off blanks zone 1's fields, also for values notified while off; zone 2 keeps its own.
                 run.Processor.Set("power", "Off");
@@ -129,7 +129,7 @@ namespace Remote.Tests
 
                 run.Processor.Set("zone2_power", "Off");
                 Assert.True(run.Shows("txtZ2Volume", string.Empty));
-                Assert.Equal(string.Empty, run.Text("txtZ2Input"));
+                Assert.True(run.Shows("txtZ2Input", string.Empty));
                 run.Processor.Set("power", "On");
                 values[2] = "-10.0";
                 for (int i = 0; i < zone1.Length; i++)

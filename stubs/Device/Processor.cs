@@ -38,7 +38,7 @@ namespace Device
         List<Thread> m_threads = new List<Thread>();
         volatile bool m_running;
 
-        public Processor(IPAddress address, string name, string model = "XMC-1", string controlVersion = "2.0", int controlPort = 7002, int notifyPort = 7003, int infoPort = 7004)
+        public Processor(IPAddress address, string name, string model = "Model-1", string controlVersion = "2.0", int controlPort = 7002, int notifyPort = 7003, int infoPort = 7004)
         {
             m_address = address;
             m_controlPort = controlPort;

@@ -17,7 +17,7 @@ namespace Device
         {
             List<IPAddress> addresses = new List<IPAddress>();
             List<string> changes = new List<string>();
-            Dictionary<string, string> o = new Dictionary<string, string> { { "--name", "Theater" }, { "--model", "XMC-1" },
+            Dictionary<string, string> o = new Dictionary<string, string> { { "--name", "Theater" }, { "--model", "Model-1" },
                 { "--version", "2.0" }, { "--control-port", "7002" }, { "--notify-port", "7003" }, { "--info-port", "7004" } };
             List<Processor> processors = new List<Processor>();
             try
