@@ -61,6 +61,15 @@ namespace Remote.Tests
                 AppRun.Touch(bar, MotionEventActions.Move, 75);
                 AppRun.Touch(bar, MotionEventActions.Up, 75);
                 Assert.Equal(75, bar.Progress);
+
+                // A drag from the thumb that is lifted past the track's end still ends tracking.
+                int stops = 0;
+                bar.StopTrackingTouch += (s, e) => stops++;
+                AppRun.Touch(bar, MotionEventActions.Down, 75);
+                AppRun.Touch(bar, MotionEventActions.Move, 120);
+                AppRun.Touch(bar, MotionEventActions.Up, 120);
+                Assert.Equal(100, bar.Progress);
+                Assert.Equal(1, stops);
             }
         }
 
@@ -81,6 +90,15 @@ namespace Remote.Tests
                 AppRun.Touch(bar, MotionEventActions.Move, 30);
                 AppRun.Touch(bar, MotionEventActions.Up, 30);
                 Assert.Equal(30, bar.Progress);
+
+                // A drag from the thumb that is lifted past the track's start still ends tracking.
+                int stops = 0;
+                bar.StopTrackingTouch += (s, e) => stops++;
+                AppRun.Touch(bar, MotionEventActions.Down, 30);
+                AppRun.Touch(bar, MotionEventActions.Move, -20);
+                AppRun.Touch(bar, MotionEventActions.Up, -20);
+                Assert.Equal(0, bar.Progress);
+                Assert.Equal(1, stops);
             }
         }
     }

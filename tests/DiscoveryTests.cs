@@ -20,11 +20,11 @@ namespace Remote.Tests
         }
 
         [Fact]
-        public void TwoProcessorsWithOneNameAreListedApart()
+        public void ProcessorsWithOneNameAreListedApart()
         {
-            using (AppRun run = new AppRun(false, "2.0", "Theater", "127.0.0.2", "127.0.0.3"))
+            using (AppRun run = new AppRun(false, "2.0", "Theater", "127.0.0.2", "127.0.0.3", "127.0.0.4"))
             {
-                Assert.Equal("Theater, Theater 2", Entries(run.Host));
+                Assert.Equal("Theater, Theater 2, Theater 3", Entries(run.Host));
             }
         }
 
@@ -64,6 +64,42 @@ namespace Remote.Tests
                 run.Host.Wait(300);
                 Assert.Empty(run.Host.Activity.Dialogs);
                 Assert.Equal(packets, run.Processor.Received.Count);
+            }
+        }
+
+        [Fact]
+        public void WhenRefreshFindsOnlyAnotherProcessorTapsSendNothing()
+        {
+            using (AppRun run = new AppRun(false))
+            using (Processor den = new Processor(IPAddress.Parse("127.0.0.3"), "Den"))
+            {
+                run.Run("tab Zone 1");
+                Assert.True(run.Shows("txtVolume", "-40.0"));
+                run.Run("tab Main");
+                run.Processor.Stop();
+                den.Start();
+                run.Run("click buttonRefresh");
+                Assert.Equal("Den", Entries(run.Host));
+                run.Run("tab Zone 1", "click btnPowerOn");
+                run.Host.Wait(300);
+                Assert.Empty(run.Host.Activity.Dialogs);
+                Assert.DoesNotContain(den.Received, p => p.Contains("<prirovoControl>") || p.Contains("<prirovoUpdate>"));
+            }
+        }
+
+        [Fact]
+        public void AfterARestartRefreshFollowsTheRediscoveredProcessor()
+        {
+            using (AppRun run = new AppRun(false))
+            {
+                run.Run("tab Zone 1");
+                Assert.True(run.Shows("txtVolume", "-40.0"));
+                run.Run("stop", "restart", "tab Main", "click buttonRefresh", "tab Zone 1");
+                // The refreshed panels show zone 1 off until the processor notifies it on again.
+                run.Processor.Set("power", "Off");
+                run.Processor.Set("power", "On");
+                run.Processor.Set("volume", "-20.5");
+                Assert.True(run.Shows("txtVolume", "-20.5"));
             }
         }
 

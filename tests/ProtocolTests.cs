@@ -1,11 +1,13 @@
 namespace Remote.Tests
 {
+    using System;
     using System.Collections.Generic;
     using System.Net;
     using System.Net.Sockets;
     using System.Text;
     using System.Threading.Tasks;
     using System.Xml;
+    using Launcher;
     using LormeRio;
     using Xunit;
 
@@ -81,6 +83,48 @@ namespace Remote.Tests
                     Assert.Equal("3", remote.sendDeviceCommand(Commands.source_3, ref noAck, false));
                     IPEndPoint sender;
                     Assert.Equal("no", ((XmlElement)Receive(processor, out sender).FirstChild).GetAttribute("ack"));
+                }
+                finally
+                {
+                    remote.ReleaseSockets();
+                }
+            }
+        }
+
+        [Fact]
+        public void UnsubscribeAndUpdateCountOnlyAnAcknowledgedReplyAndAFailedUpdateAlerts()
+        {
+            // The app with no processor found: its screen takes the alerts.
+            using (Host host = new Host(false))
+            using (UdpClient processor = Bind("127.0.0.2", 7102))
+            {
+                PrirovoDevice device = new PrirovoDevice
+                {
+                    Address = IPAddress.Parse("127.0.0.2"), ControlPort = 7102, NotifyPort = 7103, InfoPort = 7104,
+                    Interface = new AddressInfo(IPAddress.Loopback, IPAddress.Broadcast)
+                };
+                CommandRemote remote = new CommandRemote(device);
+                remote.MainForm = (global::MiviLio.MiviLio)host.Activity;
+                List<NotifyCodes> codes = new List<NotifyCodes> { NotifyCodes.volume };
+                Func<Func<bool>, string, bool> exchange = (send, reply) =>
+                {
+                    Task<bool> sent = Task.Run(send);
+                    IPEndPoint from;
+                    Receive(processor, out from);
+                    Reply(processor, reply, from);
+                    return sent.Result;
+                };
+                try
+                {
+                    Assert.True(exchange(() => remote.sendUnsubscribePacket(codes), "<prirovoUnsubscribe><volume status=\"ack\"/></prirovoUnsubscribe>"));
+                    Assert.False(exchange(() => remote.sendUnsubscribePacket(codes), "<prirovoUnsubscribe><volume status=\"nak\"/></prirovoUnsubscribe>"));
+                    Assert.False(exchange(() => remote.sendUnsubscribePacket(codes), "<prirovoUpdate><volume status=\"ack\"/></prirovoUpdate>"));
+                    Assert.True(exchange(() => remote.sendUpdateRequest(codes), "<prirovoUpdate><volume status=\"ack\" value=\"-40.0\"/></prirovoUpdate>"));
+                    Assert.True(exchange(() => remote.sendUpdateRequest(new List<NotifyCodes>()), "<prirovoUpdate></prirovoUpdate>"));
+                    Assert.False(exchange(() => remote.sendUpdateRequest(codes), "<prirovoUpdate><volume status=\"nak\"/></prirovoUpdate>"));
+                    Assert.False(exchange(() => remote.sendUpdateRequest(codes), "<prirovoUnsubscribe><volume status=\"ack\"/></prirovoUnsubscribe>"));
+                    Assert.True(host.WaitFor(() => host.Activity.Dialogs.Count == 2));
+                    Assert.Contains("alert: Update Request Error / Check network connection [OK]", host.Screen());
                 }
                 finally
                 {

@@ -1,5 +1,6 @@
 namespace Remote.Tests
 {
+    using System.Globalization;
     using System.Linq;
     using Android.Views;
     using Android.Widget;
@@ -53,31 +54,41 @@ namespace Remote.Tests
         [InlineData("2.0", "0.5", 52, "12")]
         public void TabletTrimSlidersMapByControlVersionAndNoneParksThem(string version, string step, int stepProgress, string sent)
         {
-            using (AppRun run = new AppRun(true, version))
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            // A phone language that writes a decimal comma: the processor's values keep their point.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
             {
-                run.Run("tab Zone 1", "click btnv2MenuTrims");
-                Assert.True(run.Shows("txt_Center_Volume", "0.0"));
-                SeekBar center = run.Host.Find<SeekBar>("sliderVolume_Center");
-                SeekBar subwoofer = run.Host.Find<SeekBar>("sliderVolume_Subwoofer");
-                SeekBar back = run.Host.Find<SeekBar>("sliderVolume_Back");
+                using (AppRun run = new AppRun(true, version))
+                {
+                    run.Run("tab Zone 1", "click btnv2MenuTrims");
+                    Assert.True(run.Shows("txt_Center_Volume", "0.0"));
+                    SeekBar center = run.Host.Find<SeekBar>("sliderVolume_Center");
+                    SeekBar subwoofer = run.Host.Find<SeekBar>("sliderVolume_Subwoofer");
+                    SeekBar back = run.Host.Find<SeekBar>("sliderVolume_Back");
 
-                run.Run("click trim_Subwoofer_up_btn");
-                Assert.True(run.Shows("txt_Subwoofer_Volume", step));
-                Assert.True(run.Host.WaitFor(() => subwoofer.Progress == stepProgress, 3000));
+                    run.Run("click trim_Subwoofer_up_btn");
+                    Assert.True(run.Shows("txt_Subwoofer_Volume", step));
+                    Assert.True(run.Host.WaitFor(() => subwoofer.Progress == stepProgress, 3000));
 
-                Flick(center, 50, 75);
-                Assert.True(run.Shows("txt_Center_Volume", "6.0"));
-                Assert.Contains("value=\"" + sent + "\"", run.Sent("center_trim_set").Last());
-                Assert.Equal(75, center.Progress);
+                    Flick(center, 50, 75);
+                    Assert.True(run.Shows("txt_Center_Volume", "6.0"));
+                    Assert.Contains("value=\"" + sent + "\"", run.Sent("center_trim_set").Last());
+                    Assert.Equal(75, center.Progress);
 
-                run.Processor.Set("back", "-6.0");
-                Assert.True(run.Host.WaitFor(() => back.Progress == 25, 3000));
-                run.Processor.Set("back", "None");
-                Assert.True(run.Shows("txt_Backs_Volume", "None"));
-                Assert.True(run.Host.WaitFor(() => back.Progress == 50 && !back.Enabled, 3000));
-                run.Run("slide sliderVolume_Back 50 75");
-                Assert.Equal(50, back.Progress);
-                Assert.Empty(run.Sent("back_trim_set"));
+                    run.Processor.Set("back", "-6.0");
+                    Assert.True(run.Host.WaitFor(() => back.Progress == 25, 3000));
+                    run.Processor.Set("back", "None");
+                    Assert.True(run.Shows("txt_Backs_Volume", "None"));
+                    Assert.True(run.Host.WaitFor(() => back.Progress == 50 && !back.Enabled, 3000));
+                    run.Run("slide sliderVolume_Back 50 75");
+                    Assert.Equal(50, back.Progress);
+                    Assert.Empty(run.Sent("back_trim_set"));
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
@@ -119,6 +130,12 @@ namespace Remote.Tests
             {
                 run.Run("tab Zone 1", "click btnv2MenuMode");
                 Assert.True(run.Shows("txt_mode", "Auto"));
+                // One of the names the Dolby button stands for lights it, also when the panels
+                // enable their buttons again after a restart.
+                run.Processor.Set("selected_mode", "Dolby Plus");
+                Assert.True(run.Colours("btn_mode_dolby", "text_highlighted"));
+                run.Run("stop", "restart");
+                Assert.True(run.Colours("btn_mode_dolby", "text_highlighted"));
                 Assert.All(s_directModes, id => Assert.Equal(ViewStates.Visible, run.Host.Find<TextButton>(id).Visibility));
                 TextButton dolby = run.Host.Find<TextButton>("btn_mode_dolby");
                 TextButton dts = run.Host.Find<TextButton>("btn_mode_dts");
@@ -169,6 +186,9 @@ namespace Remote.Tests
                 Assert.True(run.Colours("btnPreset2", "input_color"));
                 Assert.True(run.Colours("btnDirac", "button_unselected_color"));
                 Assert.Single(run.Sent("dirac"));
+                // A preset without a button highlights none.
+                run.Processor.Set("speaker_preset", "Preset 3");
+                Assert.True(run.Colours("btnPreset2", "button_unselected_color"));
             }
         }
     }

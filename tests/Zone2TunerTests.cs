@@ -1,5 +1,6 @@
 namespace Remote.Tests
 {
+    using System.Globalization;
     using System.Linq;
     using Android.Views;
     using Android.Widget;
@@ -25,41 +26,51 @@ namespace Remote.Tests
         [Fact]
         public void Zone2PowerInputVolumeAndTabletSliderReachTheProcessorAndShow()
         {
-            foreach (bool tablet in new[] { false, true })
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            // A phone language that writes a decimal comma: the values sent and read keep their point.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
             {
-                using (AppRun run = new AppRun(tablet))
+                foreach (bool tablet in new[] { false, true })
                 {
-                    // power, input up, input down, volume up, volume down, input text, volume text
-                    string[] id = tablet
-                        ? new[] { "imgBtnZ2Power", "imgBtnZ2InputUp", "imgBtnZ2InputDown", "imgBtnZ2VolumeUp", "imgBtnZ2VolumeDown", "txtZ2Input", "txtZ2Volume" }
-                        : new[] { "btn_z2_pwr", "btn_z2_input_up", "btn_z2_input_down", "btn_z2_volume_up", "btn_z2_volume_down", "txt_z2_input_state", "txt_z2_volume" };
-                    run.Run(tablet ? new[] { "tab Zone 1", "click btnv2MenuZone2" } : new[] { "tab Zone 2" });
-                    Assert.True(run.Host.Find<ImageButton>(id[0]).Enabled);
-                    Assert.False(run.Host.Find<ImageButton>(id[3]).Enabled);
-
-                    Click(run, id[0], id[6], "-50.0");
-                    Assert.True(run.Shows(id[5], "Tuner"));
-                    Assert.True(run.Host.WaitFor(() => Image(run, id[0]) == (tablet ? "ic_zone2_on_b" : "radioz2on")));
-                    Assert.True(run.Host.WaitFor(() => run.Host.Find<ImageButton>(id[3]).Enabled));
-                    Click(run, id[1], id[5], "Blu-ray");
-                    Click(run, id[2], id[5], "Tuner");
-                    Click(run, id[3], id[6], "-49.0");
-                    Click(run, id[4], id[6], "-50.0");
-                    if (tablet)
+                    using (AppRun run = new AppRun(tablet))
                     {
-                        // A quick drag from the thumb: the release sends the last position the throttle held back.
-                        SeekBar bar = run.Host.Find<SeekBar>("SliderVolume");
-                        AppRun.Touch(bar, MotionEventActions.Down, 43);
-                        AppRun.Touch(bar, MotionEventActions.Move, 60);
-                        AppRun.Touch(bar, MotionEventActions.Move, 70);
-                        AppRun.Touch(bar, MotionEventActions.Up, 70);
-                        Assert.True(run.Shows(id[6], "-21.0"));
-                        Assert.Contains("value=\"-21.1\"", run.Sent("zone2_set_volume").Last());
+                        // power, input up, input down, volume up, volume down, input text, volume text
+                        string[] id = tablet
+                            ? new[] { "imgBtnZ2Power", "imgBtnZ2InputUp", "imgBtnZ2InputDown", "imgBtnZ2VolumeUp", "imgBtnZ2VolumeDown", "txtZ2Input", "txtZ2Volume" }
+                            : new[] { "btn_z2_pwr", "btn_z2_input_up", "btn_z2_input_down", "btn_z2_volume_up", "btn_z2_volume_down", "txt_z2_input_state", "txt_z2_volume" };
+                        run.Run(tablet ? new[] { "tab Zone 1", "click btnv2MenuZone2" } : new[] { "tab Zone 2" });
+                        Assert.True(run.Host.Find<ImageButton>(id[0]).Enabled);
+                        Assert.False(run.Host.Find<ImageButton>(id[3]).Enabled);
+
+                        Click(run, id[0], id[6], "-50.0");
+                        Assert.True(run.Shows(id[5], "Tuner"));
+                        Assert.True(run.Host.WaitFor(() => Image(run, id[0]) == (tablet ? "ic_zone2_on_b" : "radioz2on")));
+                        Assert.True(run.Host.WaitFor(() => run.Host.Find<ImageButton>(id[3]).Enabled));
+                        Click(run, id[1], id[5], "Blu-ray");
+                        Click(run, id[2], id[5], "Tuner");
+                        Click(run, id[3], id[6], "-49.0");
+                        Click(run, id[4], id[6], "-50.0");
+                        if (tablet)
+                        {
+                            // A quick drag from the thumb: the release sends the last position the throttle held back.
+                            SeekBar bar = run.Host.Find<SeekBar>("SliderVolume");
+                            AppRun.Touch(bar, MotionEventActions.Down, 43);
+                            AppRun.Touch(bar, MotionEventActions.Move, 60);
+                            AppRun.Touch(bar, MotionEventActions.Move, 70);
+                            AppRun.Touch(bar, MotionEventActions.Up, 70);
+                            Assert.True(run.Shows(id[6], "-21.0"));
+                            Assert.Contains("value=\"-21.1\"", run.Sent("zone2_set_volume").Last());
+                        }
+                        Click(run, id[0], id[6], string.Empty);
+                        Assert.Equal("Off", run.Processor.Get("zone2_power"));
+                        Assert.True(run.Host.WaitFor(() => Image(run, id[0]) == (tablet ? "ic_zone2_off" : "radioz2off")));
                     }
-                    Click(run, id[0], id[6], string.Empty);
-                    Assert.Equal("Off", run.Processor.Get("zone2_power"));
-                    Assert.True(run.Host.WaitFor(() => Image(run, id[0]) == (tablet ? "ic_zone2_off" : "radioz2off")));
                 }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

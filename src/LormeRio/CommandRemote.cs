@@ -375,7 +375,7 @@ namespace LormeRio
         private bool ParseUnsubscribeAckResponse(byte[] buffer, int size)
         {
             bool inclusiveOR = true;
-            bool ret = true;
+            bool ret = false;
             XmlDocument response = new XmlDocument();
             response.XmlResolver = null;
             buffer[size] = 0;
@@ -391,7 +391,7 @@ namespace LormeRio
                     string responseStatus = ackElement.GetAttribute("status");
                     if (responseStatus.Equals("ack"))
                     {
-                        ret &= inclusiveOR;
+                        ret |= inclusiveOR;
                     }
                 }
             }
@@ -453,11 +453,12 @@ namespace LormeRio
         }
 
         /// <summary>
+        /// Returns true if any child has status="ack", or for an empty reply to an empty request.
         /// Acknowledged children update the main form just as subscription replies do.
         /// </summary>
         private bool ParseUpdateAckResponse(byte[] buffer, int size)
         {
-            bool ret = true;
+            bool ret = false;
             XmlDocument response = new XmlDocument();
             response.XmlResolver = null;
             buffer[size] = 0;
@@ -468,6 +469,8 @@ namespace LormeRio
 
             if (response.DocumentElement.Name == "prirovoUpdate")
             {
+                // The reply to an empty request has no child to acknowledge.
+                ret = !response.DocumentElement.HasChildNodes;
                 string notifyValue = string.Empty;
                 foreach (XmlElement ackElement in response.DocumentElement)
                 {

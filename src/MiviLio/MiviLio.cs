@@ -912,7 +912,8 @@ namespace MiviLio
 			}
 
 			// The current device is restored from the retained data fragment before the lists are
-			// rebuilt. If nothing is stored, the first discovered device is used further down.
+			// rebuilt. Further down, the rediscovered device of that name takes its place, or the
+			// first discovered device when nothing is stored or none has that name.
 			m_currentDevice = dataFragment.CurrentDevice;
 
 			m_deviceList.Clear ();
@@ -926,11 +927,11 @@ namespace MiviLio
 				// de-dupe the list by making unique names for each entry
 				int num = 2;
 				string name = device.Name;
-				// A name is compared only against entries already in the picker, so the first
-				// device keeps its name and a later device with the same name gets " 2" appended.
+				// A name is compared against the entries already in the picker, renamed ones too, so
+				// the first device keeps its name and later ones get " 2", " 3" and so on appended.
 				// For example, "XMC" followed by another "XMC" becomes "XMC" and "XMC 2".
 				for (int n = 0; n < pickerList.Count; n++) {
-					if (name.Equals (pickerList.GetItem (n).ToString ())) {
+					if (device.Name.Equals (pickerList.GetItem (n).ToString ())) {
 						device.Name = name + " " + num.ToString ();
 						num++;
 					}
@@ -949,7 +950,7 @@ namespace MiviLio
 			if (m_deviceList.Count != 0) {
 				// Only the current device gets its threads started here. Any other device starts
 				// only when changeTarget selects it.
-				if (m_currentDevice == null) {
+				if (m_currentDevice == null || !m_deviceMap.TryGetValue (m_currentDevice.Name, out m_currentDevice)) {
 					m_currentDevice = m_deviceList [0];
 				}
 				m_currentDevice.Remote.StartThreads ();
@@ -1239,7 +1240,7 @@ namespace MiviLio
 
 			// deliver command to device
 			if (this.m_selectedTarget != null) { 
-				PrirovoDevice device = this.m_deviceMap [this.m_selectedTarget];
+				PrirovoDevice device = GetSelectedDevice ();
 				if (device != null) {
 					ack = device.Remote.sendDeviceCommand (command, ref ack, requestAck);
 				}
@@ -1419,8 +1420,8 @@ namespace MiviLio
 			// An update is requested only for a subscribed device. Unsubscribed devices get a full
 			// refresh when they subscribe.
 			if ((this.m_selectedTarget != null) && (m_selectedTarget != string.Empty)) {
-				PrirovoDevice device = this.m_deviceMap [this.m_selectedTarget];
-				if (device.Subscribed) {
+				PrirovoDevice device = GetSelectedDevice ();
+				if (device != null && device.Subscribed) {
 					device.Remote.sendUpdateRequest (updateList);
 				}
 			}

@@ -39,8 +39,9 @@ namespace MiviLio
                         break;
 
                     case MotionEventActions.Up:
-                        isDragging = false;
-					    if (isWithinThumb(slider, e))
+                        // A lift that ends a drag from the thumb, wherever it lands, is passed on
+                        // so the SeekBar stops tracking.
+					    if (isDragging || isWithinThumb(slider, e))
                         {
                             result = false;
 					    }
@@ -48,6 +49,7 @@ namespace MiviLio
                         {
                             result = true;
 					}
+                        isDragging = false;
 
                         break;
 

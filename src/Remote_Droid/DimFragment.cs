@@ -75,7 +75,6 @@ namespace Remote_Droid {
         }
 
         public override void OnSaveInstanceState(Bundle savedInstanceState) {
-            // Throws if the text view is not yet created.
             savedInstanceState.PutString("dim", CurrentDim);
             base.OnSaveInstanceState(savedInstanceState);
         }
@@ -105,7 +104,7 @@ namespace Remote_Droid {
 
         public string CurrentDim {
             get {
-                return m_txtDim.Text;
+                return (m_txtDim != null) ? m_txtDim.Text : string.Empty;
             }
             set {
                 if (m_txtDim != null)

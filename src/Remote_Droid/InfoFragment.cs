@@ -187,12 +187,11 @@ namespace Remote_Droid
         }
 
         /// <summary>
-        /// The getter reads the view directly and throws if called before OnCreateView; the setter
-        /// is ignored until then.
+        /// The getter gives an empty string before OnCreateView; the setter is ignored until then.
         /// </summary>
         public string Input
         {
-            get { return m_txtInput.Text; }
+            get { return (m_txtInput != null) ? m_txtInput.Text : string.Empty; }
             set 
             {
                 if (m_txtInput != null)
@@ -204,7 +203,7 @@ namespace Remote_Droid
 
         public string Volume
         {
-            get { return m_txtVolume.Text; }
+            get { return (m_txtVolume != null) ? m_txtVolume.Text : string.Empty; }
             set 
             {
                 if (m_txtVolume != null)
@@ -216,7 +215,7 @@ namespace Remote_Droid
 
         public string CurrentMode
         {
-            get { return m_txtMode.Text; }
+            get { return (m_txtMode != null) ? m_txtMode.Text : string.Empty; }
             set 
             {
                 if (m_txtMode != null)
@@ -228,7 +227,7 @@ namespace Remote_Droid
 
         public string AudioInput
         {
-            get { return m_txtAudioInput.Text; }
+            get { return (m_txtAudioInput != null) ? m_txtAudioInput.Text : string.Empty; }
             set 
             {
                 if (m_txtAudioInput != null)
@@ -240,7 +239,7 @@ namespace Remote_Droid
 
         public string AudioBitstream
         {
-            get { return m_txtAudioBitstream.Text; }
+            get { return (m_txtAudioBitstream != null) ? m_txtAudioBitstream.Text : string.Empty; }
             set 
             {
                 if (m_txtAudioBitstream != null)
@@ -252,7 +251,7 @@ namespace Remote_Droid
 
         public string AudioBits
         {
-            get { return m_txtAudioBits.Text; }
+            get { return (m_txtAudioBits != null) ? m_txtAudioBits.Text : string.Empty; }
             set 
             {
                 if (m_txtAudioBits != null)
@@ -264,7 +263,7 @@ namespace Remote_Droid
 
         public string VideoInput
         {
-            get { return m_txtVideoInput.Text; }
+            get { return (m_txtVideoInput != null) ? m_txtVideoInput.Text : string.Empty; }
             set 
             {
                 if (m_txtVideoInput != null)
@@ -276,7 +275,7 @@ namespace Remote_Droid
 
         public string VideoFormat
         {
-            get { return m_txtVideoFormat.Text; }
+            get { return (m_txtVideoFormat != null) ? m_txtVideoFormat.Text : string.Empty; }
             set 
             {
                 if (m_txtVideoFormat != null)
@@ -288,7 +287,7 @@ namespace Remote_Droid
 
         public string VideoSpace
         {
-            get { return m_txtVideoSpace.Text; }
+            get { return (m_txtVideoSpace != null) ? m_txtVideoSpace.Text : string.Empty; }
             set 
             {
                 if (m_txtVideoSpace != null)

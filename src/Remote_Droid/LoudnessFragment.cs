@@ -75,7 +75,6 @@ namespace Remote_Droid {
         }
 
         public override void OnSaveInstanceState(Bundle savedInstanceState) {
-            // Throws if the text view is not yet created.
             savedInstanceState.PutString("loudness", CurrentLoudness);
             base.OnSaveInstanceState(savedInstanceState);
         }
@@ -106,7 +105,7 @@ namespace Remote_Droid {
 
         public string CurrentLoudness {
             get {
-                return m_txtLoudness.Text;
+                return (m_txtLoudness != null) ? m_txtLoudness.Text : string.Empty;
             }
             set {
                 if (m_txtLoudness != null)

@@ -439,7 +439,7 @@ namespace Remote_Droid
 							// highlights as they are.
 							foreach (KeyValuePair<string, TextButton> mode in ModeTable) {
 								if (m_enableButtons == true) {
-									mode.Value.Highlighted = mode.Key.Equals (m_selectedMode);
+									mode.Value.Highlighted = ModeTable.ContainsKey (m_selectedMode) && ModeTable [m_selectedMode] == mode.Value;
 								}
 							}
 

@@ -49,10 +49,11 @@ namespace Remote_Droid
 					}
 		
 				case MotionEventActions.Up:
-					isDragging = false;
-					// A lift away from the thumb is consumed so it does not set progress.
-					if (isWithinThumb(e)) 
+					// A lift away from the thumb is consumed so it does not set progress, unless it
+					// ends a drag from the thumb, which the base SeekBar must see to stop tracking.
+					if (isDragging || isWithinThumb(e)) 
                     {
+						isDragging = false;
 						return base.OnTouchEvent (e);
 					} 
                     else 

@@ -76,7 +76,6 @@ namespace Remote_Droid {
         }
 
         public override void OnSaveInstanceState(Bundle savedInstanceState) {
-            // Reads the text view, so this throws if it runs before OnCreateView.
             savedInstanceState.PutString("preset", CurrentPreset);
             base.OnSaveInstanceState(savedInstanceState);
         }
@@ -106,7 +105,7 @@ namespace Remote_Droid {
 
         public string CurrentPreset {
             get {
-                return m_txtPreset.Text;
+                return (m_txtPreset != null) ? m_txtPreset.Text : string.Empty;
             }
             set {
                 if (m_txtPreset != null)

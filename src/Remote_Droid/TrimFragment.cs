@@ -135,8 +135,7 @@ namespace Remote_Droid {
         }
 
         /// <summary>
-        /// The getters read the text views directly, so this throws if it runs before OnCreateView
-        /// has set them.
+        /// Before OnCreateView has set the text views, the getters give empty strings.
         /// </summary>
         public override void OnSaveInstanceState(Bundle savedInstanceState) {
             savedInstanceState.PutString("center", CenterTrim);
@@ -175,10 +174,10 @@ namespace Remote_Droid {
         // Properties
 
         public string CenterTrim {
-            // Throws if read before OnCreateView has set the text view; the setter instead ignores
-            // the value in that case.
+            // Empty before OnCreateView has set the text view; the setter ignores the value in that
+            // case.
             get {
-                return m_txtCenterTrim.Text;
+                return (m_txtCenterTrim != null) ? m_txtCenterTrim.Text : string.Empty;
             }
             set {
                 if (m_txtCenterTrim != null)
@@ -188,7 +187,7 @@ namespace Remote_Droid {
 
         public string SurroundTrim {
             get {
-                return m_txtSurroundTrim.Text;
+                return (m_txtSurroundTrim != null) ? m_txtSurroundTrim.Text : string.Empty;
             }
             set {
                 if (m_txtSurroundTrim != null)
@@ -198,7 +197,7 @@ namespace Remote_Droid {
 
         public string BackTrim {
             get {
-                return m_txtBacksTrim.Text;
+                return (m_txtBacksTrim != null) ? m_txtBacksTrim.Text : string.Empty;
             }
             set {
                 if (m_txtBacksTrim != null)
@@ -208,7 +207,7 @@ namespace Remote_Droid {
 
         public string SubwooferTrim {
             get {
-                return m_txtSubwooferTrim.Text;
+                return (m_txtSubwooferTrim != null) ? m_txtSubwooferTrim.Text : string.Empty;
             }
             set {
                 if (m_txtSubwooferTrim != null)

@@ -214,11 +214,11 @@ namespace Remote_Droid
         { get { return m_tunerBand; } set { m_tunerBand = value; } }
 
         /// <summary>
-        /// The getter has no null check, unlike the setter; read it only after OnCreateView.
+        /// Before OnCreateView the getter gives an empty string and the setter is ignored.
         /// </summary>
         public String TunerChannel
         { 
-            get { return m_txtChannel.Text; }
+            get { return (m_txtChannel != null) ? m_txtChannel.Text : string.Empty; }
             set
             {
                 if (m_txtChannel != null)
@@ -230,7 +230,7 @@ namespace Remote_Droid
 
         public String TunerSignal 
         { 
-            get { return m_txtSignal.Text; }
+            get { return (m_txtSignal != null) ? m_txtSignal.Text : string.Empty; }
             set
             {
                 if (m_txtSignal != null)
@@ -242,7 +242,7 @@ namespace Remote_Droid
 
         public String TunerProgram
         { 
-            get { return m_txtProgram.Text; }
+            get { return (m_txtProgram != null) ? m_txtProgram.Text : string.Empty; }
             set
             {
                 if (m_txtProgram != null)
@@ -254,7 +254,7 @@ namespace Remote_Droid
 
         public String TunerRDS
         { 
-            get { return m_txtRDS.Text; }
+            get { return (m_txtRDS != null) ? m_txtRDS.Text : string.Empty; }
             set
             {
                 if (m_txtRDS != null)

@@ -143,9 +143,8 @@ namespace Remote_Droid
 
 		public string Zone2Input {
 			get {
-				// Throws if read before OnCreateView, which OnSaveInstanceState can do only after
-				// the view exists.
-				return m_txtZ2Input.Text;
+				// Empty before OnCreateView.
+				return (m_txtZ2Input != null) ? m_txtZ2Input.Text : string.Empty;
 			}
 			set {
 				if (m_txtZ2Input != null) {
@@ -174,7 +173,7 @@ namespace Remote_Droid
 
 		public string Zone2Volume {
 			get {
-				return m_txtZ2Volume.Text;
+				return (m_txtZ2Volume != null) ? m_txtZ2Volume.Text : string.Empty;
 			}
 			set {
 				if (m_txtZ2Volume != null) {

@@ -237,7 +237,7 @@ namespace Remote_Droid
                     {
                     	// The name is compared with the button text the device sent, so a label
                     	// change needs a matching Input value to highlight.
-                    	if (pair.Value.Equals(value)) 
+                    	if (pair.Value.Equals(value) && pair.Key.Enabled) 
 		                    pair.Key.SetTextColor(Resources.GetColor(Resource.Color.input_color));
 		                else if (pair.Key.Enabled)
                             pair.Key.SetTextColor(Resources.GetColor(Resource.Color.button_unselected_color));

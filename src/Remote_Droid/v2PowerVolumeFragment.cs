@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Android.App;
 using Android.Content;
@@ -188,7 +189,7 @@ namespace Remote_Droid
                         // Sent throttled while dragging, with the position mapped onto the -96..11
                         // range. The flag tells the next Volume update not to move the thumb under
                         // the finger.
-                        m_remoteControl.issueThrottledCommand(LormeRio.Commands.set_volume, m_remoteControl.MapSliderToValue(-96, 11, Convert.ToDouble(m_sliderVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(LormeRio.Commands.set_volume, m_remoteControl.MapSliderToValue(-96, 11, Convert.ToDouble(m_sliderVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                         m_sliderCommandActive = true;
                     }
                 });
@@ -198,7 +199,7 @@ namespace Remote_Droid
             m_sliderVolume.StopTrackingTouch += delegate
             {
                 m_remoteControl.CancelThrottleTimer();
-                m_remoteControl.issueCommand(LormeRio.Commands.set_volume, m_remoteControl.MapSliderToValue(-96, 11, Convert.ToDouble(m_sliderVolume.Progress)).ToString(), true);
+                m_remoteControl.issueCommand(LormeRio.Commands.set_volume, m_remoteControl.MapSliderToValue(-96, 11, Convert.ToDouble(m_sliderVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
             };
 
             #endregion OnSliderChange
@@ -234,7 +235,7 @@ namespace Remote_Droid
             m_nonMuteVolume = m_dataFragment.Z1NonMuteVolume;
             if (!m_nonMuteVolume.Equals(string.Empty))
             {
-                m_sliderVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-96, 11, (float)System.Convert.ToDouble(m_nonMuteVolume.Replace(" ", string.Empty))));
+                m_sliderVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-96, 11, (float)System.Convert.ToDouble(m_nonMuteVolume.Replace(" ", string.Empty), CultureInfo.InvariantCulture)));
             }
 
             // Runs after the slider is placed; a numeric volume may move the slider again through
@@ -327,7 +328,7 @@ namespace Remote_Droid
                                 // thumb does not jump during a drag.
                                 if (!m_sliderCommandActive)
                                 {
-                                    m_sliderVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-96, 11, (float)System.Convert.ToDouble(value.Replace(" ", string.Empty))));
+                                    m_sliderVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-96, 11, (float)System.Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture)));
                                 }
                                 m_btnMute.SetImageResource(Resource.Drawable.unmute_button);
                                 m_nonMuteVolume = value;

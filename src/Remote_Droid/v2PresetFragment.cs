@@ -100,8 +100,8 @@ namespace Remote_Droid
 			// Cleared first because OnCreateView runs again each time the view is recreated, and
 			// Add throws on a duplicate key.
 			PresetTable.Clear();
-			// Keys must match the preset names the device reports exactly; an unknown name makes
-			// the highlight lookup throw KeyNotFoundException.
+			// Keys must match the preset names the device reports exactly; an unknown name
+			// highlights none.
 			PresetTable.Add("Preset 1", m_btnPreset1);
 			PresetTable.Add("Preset 2", m_btnPreset2);
 			PresetTable.Add("Dirac", m_btnDirac);
@@ -174,7 +174,7 @@ namespace Remote_Droid
 				       pair.Value.SetTextColor(Resources.GetColor(Resource.Color.button_unavailable_color));
 				}
 
-				if (!currentPreset.Equals(string.Empty) && PresetTable.Count > 0) 
+				if (!currentPreset.Equals(string.Empty) && PresetTable.ContainsKey(currentPreset)) 
 				   PresetTable[currentPreset].SetTextColor(Resources.GetColor(Resource.Color.input_color));			
 			}
 		}

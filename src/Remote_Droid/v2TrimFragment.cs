@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LormeRio;
 using MiviLio;
 
@@ -195,14 +196,14 @@ namespace Remote_Droid
                                 if (m_dataFragment.ControlVersion == 1)
                                 {
                                     // Version 1 devices use a -12..12 range.
-                                    m_sliderCenterVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty))));
+                                    m_sliderCenterVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture)));
                                 }
                                 else
                                 {
                                     // Other versions use a -24..24 range fed with twice the value,
                                     // giving half-unit resolution; for example +3.5 maps from 7 on
                                     // the -24..24 scale.
-                                    m_sliderCenterVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty)) * 2));
+                                    m_sliderCenterVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture) * 2));
                                 }
                             }
                         }
@@ -213,8 +214,8 @@ namespace Remote_Droid
                             m_sliderCenterVolume.Progress = 50;
                         }
                     }
-                    // Set from channel presence alone, even when EnableButtons is false.
-                    m_sliderCenterVolume.Enabled = m_centerEnabled;
+                    // Enabled only while buttons are enabled and the channel is present.
+                    m_sliderCenterVolume.Enabled = (m_enableButtons && m_centerEnabled);
 
                     // Any update ends the drag guard, so the next report will move the slider
                     // again.
@@ -246,11 +247,11 @@ namespace Remote_Droid
                             {
                                 if (m_dataFragment.ControlVersion == 1)
                                 {
-                                    m_sliderSurroundVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty))));
+                                    m_sliderSurroundVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture)));
                                 }
                                 else
                                 {
-                                    m_sliderSurroundVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty)) * 2));
+                                    m_sliderSurroundVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture) * 2));
                                 }
                             }
                         }
@@ -259,7 +260,7 @@ namespace Remote_Droid
                             m_sliderSurroundVolume.Progress = 50;
                         }
                     }
-                    m_sliderSurroundVolume.Enabled = m_surroundEnabled;
+                    m_sliderSurroundVolume.Enabled = (m_enableButtons && m_surroundEnabled);
 
                     m_sliderSurroundCommandActive = false;
                 }
@@ -289,11 +290,11 @@ namespace Remote_Droid
                             {
                                 if (m_dataFragment.ControlVersion == 1)
                                 {
-                                    m_sliderBackVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty))));
+                                    m_sliderBackVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture)));
                                 }
                                 else
                                 {
-                                    m_sliderBackVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty)) * 2));
+                                    m_sliderBackVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture) * 2));
                                 }
                             }
                         }
@@ -302,7 +303,7 @@ namespace Remote_Droid
                             m_sliderBackVolume.Progress = 50;
                         }
                     }
-                    m_sliderBackVolume.Enabled = m_backEnabled;
+                    m_sliderBackVolume.Enabled = (m_enableButtons && m_backEnabled);
 
                     m_sliderBackCommandActive = false;
                 }
@@ -332,11 +333,11 @@ namespace Remote_Droid
                             {
                                 if (m_dataFragment.ControlVersion == 1)
                                 {
-                                    m_sliderSubwooferVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty))));
+                                    m_sliderSubwooferVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-12, 12, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture)));
                                 }
                                 else
                                 {
-                                    m_sliderSubwooferVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty)) * 2));
+                                    m_sliderSubwooferVolume.Progress = Convert.ToInt32(m_remoteControl.MapValueToSlider(-24, 24, Convert.ToDouble(value.Replace(" ", string.Empty), CultureInfo.InvariantCulture) * 2));
                                 }
                             }
                         }
@@ -345,7 +346,7 @@ namespace Remote_Droid
                             m_sliderSubwooferVolume.Progress = 50;
                         }
                     }
-                    m_sliderSubwooferVolume.Enabled = m_subwooferEnabled;
+                    m_sliderSubwooferVolume.Enabled = (m_enableButtons && m_subwooferEnabled);
 
                     m_sliderSubwooferCommandActive = false;
                 }
@@ -467,11 +468,11 @@ namespace Remote_Droid
                     if (m_dataFragment.ControlVersion == 1)
                     {
                         // Throttled so dragging does not send a command for every progress tick.
-                        m_remoteControl.issueThrottledCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     else
                     {
-                        m_remoteControl.issueThrottledCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     // Blocks incoming updates from repositioning this slider until the next value
                     // arrives.
@@ -484,11 +485,11 @@ namespace Remote_Droid
                 {
                     if (m_dataFragment.ControlVersion == 1)
                     {
-                        m_remoteControl.issueThrottledCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     else
                     {
-                        m_remoteControl.issueThrottledCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     m_sliderSurroundCommandActive = true;
                 }
@@ -499,11 +500,11 @@ namespace Remote_Droid
                 {
                     if (m_dataFragment.ControlVersion == 1)
                     {
-                        m_remoteControl.issueThrottledCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     else
                     {
-                        m_remoteControl.issueThrottledCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     m_sliderBackCommandActive = true;
                 }
@@ -514,11 +515,11 @@ namespace Remote_Droid
                 {
                     if (m_dataFragment.ControlVersion == 1)
                     {
-                        m_remoteControl.issueThrottledCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     else
                     {
-                        m_remoteControl.issueThrottledCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(), true);
+                        m_remoteControl.issueThrottledCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                     }
                     m_sliderSubwooferCommandActive = true;
                 }
@@ -533,11 +534,11 @@ namespace Remote_Droid
                 {
                     // Sent unthrottled so the device always ends on the position where the thumb
                     // was released.
-                    m_remoteControl.issueCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
                 else
                 {
-                    m_remoteControl.issueCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.center_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderCenterVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
             };
             m_sliderSurroundVolume.StopTrackingTouch += (e, v) =>
@@ -545,11 +546,11 @@ namespace Remote_Droid
                 m_remoteControl.CancelThrottleTimer();
                 if (m_dataFragment.ControlVersion == 1)
                 {
-                    m_remoteControl.issueCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
                 else
                 {
-                    m_remoteControl.issueCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.surround_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSurroundVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
             };
             m_sliderBackVolume.StopTrackingTouch += (e, v) =>
@@ -557,11 +558,11 @@ namespace Remote_Droid
                 m_remoteControl.CancelThrottleTimer();
                 if (m_dataFragment.ControlVersion == 1)
                 {
-                    m_remoteControl.issueCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
                 else
                 {
-                    m_remoteControl.issueCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.back_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderBackVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
             };
             m_sliderSubwooferVolume.StopTrackingTouch += (e, v) =>
@@ -569,11 +570,11 @@ namespace Remote_Droid
                 m_remoteControl.CancelThrottleTimer();
                 if (m_dataFragment.ControlVersion == 1)
                 {
-                    m_remoteControl.issueCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-12, 12, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
                 else
                 {
-                    m_remoteControl.issueCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(), true);
+                    m_remoteControl.issueCommand(Commands.subwoofer_trim_set, m_remoteControl.MapSliderToValue(-24, 24, Convert.ToDouble(m_sliderSubwooferVolume.Progress)).ToString(CultureInfo.InvariantCulture), true);
                 }
             };
 

@@ -219,11 +219,14 @@ namespace Remote_Droid
 				    m_btnSeekDown.Enabled = m_enableButtons;
 				    m_btnTuneUp.Enabled = m_enableButtons;
 				    m_btnTuneDown.Enabled = m_enableButtons;
-				    // Enabling again leaves the disabled glyph in place until TunerBand is set
-				    // once more.
+				    // Enabling again brings back the glyph of the band, once a band is known.
 				    if(!m_btnAmFm.Enabled)
 					{
 						m_btnAmFm.SetImageResource(Resource.Drawable.zone1_screen_radio_glyph_disabled);
+					}
+					else if (m_tunerBand != null)
+					{
+						TunerBand = m_tunerBand;
 					}
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Android.App;
 using Android.Content;
@@ -125,7 +126,7 @@ namespace Remote_Droid
                 if ( e.FromUser == true )
                 {
                     // The slider position is mapped onto the range -96 to 11 before sending.
-                    String cmd = m_remoteControl.MapSliderToValue( -96, 11, Convert.ToDouble( m_sliderVolume.Progress ) ).ToString();
+                    String cmd = m_remoteControl.MapSliderToValue( -96, 11, Convert.ToDouble( m_sliderVolume.Progress ) ).ToString( CultureInfo.InvariantCulture );
                     // Throttled so a fast drag does not flood the device with set-volume commands.
                     m_remoteControl.issueThrottledCommand( Commands.zone2_set_volume, cmd, true );
                     m_sliderCommandActive = true;
@@ -138,7 +139,7 @@ namespace Remote_Droid
                 // The pending throttled command is cancelled first so it cannot arrive after, and
                 // override, the final position sent unthrottled below.
                 m_remoteControl.CancelThrottleTimer();
-                String cmd = m_remoteControl.MapSliderToValue( -96, 11, Convert.ToDouble( m_sliderVolume.Progress ) ).ToString();
+                String cmd = m_remoteControl.MapSliderToValue( -96, 11, Convert.ToDouble( m_sliderVolume.Progress ) ).ToString( CultureInfo.InvariantCulture );
                 m_remoteControl.issueCommand( Commands.zone2_set_volume, cmd, true );
             };
 
@@ -248,7 +249,7 @@ namespace Remote_Droid
                         {
                             // Spaces are stripped before parsing, so a value such as "- 40" reads
                             // as -40; other non-numeric text throws.
-                            m_sliderVolume.Progress = Convert.ToInt32( m_remoteControl.MapValueToSlider( -96, 11, (float)Convert.ToDouble( value.Replace( " ", string.Empty ) ) ) );
+                            m_sliderVolume.Progress = Convert.ToInt32( m_remoteControl.MapValueToSlider( -96, 11, (float)Convert.ToDouble( value.Replace( " ", string.Empty ), CultureInfo.InvariantCulture ) ) );
                         }
                     }
                     else
