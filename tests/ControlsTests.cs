@@ -8,7 +8,7 @@ namespace Remote.Tests
     using Xunit;
 
     /// <summary>
-    /// Job 17: the app's own controls.
+    /// The app's own controls.
     /// </summary>
     public class ControlsTests
     {

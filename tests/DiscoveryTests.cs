@@ -8,8 +8,8 @@ namespace Remote.Tests
     using Xunit;
 
     /// <summary>
-    /// Jobs 2 and 3: processors on the subnet fill the picker; the selected one's values show and
-    /// follow its notifications.
+    /// Processors on the subnet fill the picker; the selected one's values show and follow its
+    /// notifications.
     /// </summary>
     public class DiscoveryTests
     {

@@ -9,7 +9,7 @@ namespace Remote.Tests
     using Xunit;
 
     /// <summary>
-    /// Jobs 14 to 16: the tablet's panels, leaving and coming back to the app, and the error alerts.
+    /// The tablet's panels, leaving and coming back to the app, and the error alerts.
     /// </summary>
     public class LifecycleTests
     {

@@ -8,7 +8,7 @@ namespace Remote.Tests
     using Xunit;
 
     /// <summary>
-    /// Jobs 8 to 11: trims, modes, dim and loudness, speaker presets.
+    /// Trims, modes, dim and loudness, speaker presets.
     /// </summary>
     public class SettingsTests
     {

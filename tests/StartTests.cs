@@ -10,7 +10,7 @@ namespace Remote.Tests
     using Xunit;
 
     /// <summary>
-    /// Job 1: the app starts on the Main tab, and every tab opens with its panels.
+    /// The app starts on the Main tab, and every tab opens with its panels.
     /// </summary>
     public class StartTests
     {

@@ -9,8 +9,8 @@ namespace Remote.Tests
     using Xunit;
 
     /// <summary>
-    /// Jobs 4 to 7 on the phone and tablet displays: zone 1 power, volume, inputs and menu; and the
-    /// repeat timer, throttle gate and volume slider mapping they rest on.
+    /// Zone 1 power, volume, inputs and menu on the phone and tablet displays; and the repeat
+    /// timer, throttle gate and volume slider mapping they rest on.
     /// </summary>
     public class Zone1Tests
     {

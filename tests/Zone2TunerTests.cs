@@ -7,8 +7,8 @@ namespace Remote.Tests
     using Xunit;
 
     /// <summary>
-    /// Jobs 12 (zone 2) and 13 (tuner), and the rules they rest on: fields blank while their zone
-    /// is off, tuner details only while a zone that is on has the tuner selected.
+    /// Zone 2 and the tuner, and the rules they rest on: fields blank while their zone is off,
+    /// tuner details only while a zone that is on has the tuner selected.
     /// </summary>
     public class Zone2TunerTests
     {
