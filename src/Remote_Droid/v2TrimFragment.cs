@@ -427,27 +427,26 @@ namespace Remote_Droid
             m_sliderBackVolume = m_TrimView.FindViewById<SeekBar>(Resource.Id.sliderVolume_Back);
             m_sliderSubwooferVolume = m_TrimView.FindViewById<SeekBar>(Resource.Id.sliderVolume_Subwoofer);
 
-            // Each button sends a relative step of +1 or -1 on its channel's command; the variable
-            // names don't match the channels they are wired to.
-            TouchListener volumeUpListener = new TouchListener(m_btnCenterUp, m_remoteControl, Commands.center, "1", false);
-            m_btnCenterUp.SetOnTouchListener(volumeUpListener);
-            TouchListener volumeDownListener = new TouchListener(m_btnCenterDown, m_remoteControl, Commands.center, "-1", false);
-            m_btnCenterDown.SetOnTouchListener(volumeDownListener);
+            // Each button sends a relative step of +1 or -1 on its channel's command.
+            TouchListener centerUpListener = new TouchListener(m_btnCenterUp, m_remoteControl, Commands.center, "1", false);
+            m_btnCenterUp.SetOnTouchListener(centerUpListener);
+            TouchListener centerDownListener = new TouchListener(m_btnCenterDown, m_remoteControl, Commands.center, "-1", false);
+            m_btnCenterDown.SetOnTouchListener(centerDownListener);
 
-            TouchListener centerUpListener = new TouchListener(m_btnSurroundUp, m_remoteControl, Commands.surround, "1", false);
-            m_btnSurroundUp.SetOnTouchListener(centerUpListener);
-            TouchListener centerDownListener = new TouchListener(m_btnSurroundDown, m_remoteControl, Commands.surround, "-1", false);
-            m_btnSurroundDown.SetOnTouchListener(centerDownListener);
+            TouchListener surroundUpListener = new TouchListener(m_btnSurroundUp, m_remoteControl, Commands.surround, "1", false);
+            m_btnSurroundUp.SetOnTouchListener(surroundUpListener);
+            TouchListener surroundDownListener = new TouchListener(m_btnSurroundDown, m_remoteControl, Commands.surround, "-1", false);
+            m_btnSurroundDown.SetOnTouchListener(surroundDownListener);
 
-            TouchListener surroundUpListener = new TouchListener(m_btnBacksUp, m_remoteControl, Commands.back, "1", false);
-            m_btnBacksUp.SetOnTouchListener(surroundUpListener);
-            TouchListener surroundDownListener = new TouchListener(m_btnBacksDown, m_remoteControl, Commands.back, "-1", false);
-            m_btnBacksDown.SetOnTouchListener(surroundDownListener);
+            TouchListener backsUpListener = new TouchListener(m_btnBacksUp, m_remoteControl, Commands.back, "1", false);
+            m_btnBacksUp.SetOnTouchListener(backsUpListener);
+            TouchListener backsDownListener = new TouchListener(m_btnBacksDown, m_remoteControl, Commands.back, "-1", false);
+            m_btnBacksDown.SetOnTouchListener(backsDownListener);
 
-            TouchListener backsUpListener = new TouchListener(m_btnSubwooferUp, m_remoteControl, Commands.subwoofer, "1", false);
-            m_btnSubwooferUp.SetOnTouchListener(backsUpListener);
-            TouchListener backsDownListener = new TouchListener(m_btnSubwooferDown, m_remoteControl, Commands.subwoofer, "-1", false);
-            m_btnSubwooferDown.SetOnTouchListener(backsDownListener);
+            TouchListener subwooferUpListener = new TouchListener(m_btnSubwooferUp, m_remoteControl, Commands.subwoofer, "1", false);
+            m_btnSubwooferUp.SetOnTouchListener(subwooferUpListener);
+            TouchListener subwooferDownListener = new TouchListener(m_btnSubwooferDown, m_remoteControl, Commands.subwoofer, "-1", false);
+            m_btnSubwooferDown.SetOnTouchListener(subwooferDownListener);
 
             // One listener instance per slider.
             SliderTouchListener sliderCenterVolumeTouchListener = new SliderTouchListener();
