@@ -729,9 +729,9 @@ namespace MiviLio
 				// The new layout may already hold a fragment in the container with the same id. It
 				// is removed in the same transaction before the tab's own fragment is added, so
 				// the container never holds two.
-				Android.App.Fragment btn =	FragmentManager.FindFragmentById(fs.ID);
-				if (btn != null) {
-					e.FragmentTransaction.Remove (btn);
+				Android.App.Fragment existing =	FragmentManager.FindFragmentById(fs.ID);
+				if (existing != null) {
+					e.FragmentTransaction.Remove (existing);
 				}
 					e.FragmentTransaction.Add (fs.ID, fs.Frag); 
 				}

@@ -310,10 +310,10 @@ namespace Remote_Droid
 		/// </summary>
 		void ClearDisplay (List<NotifyCodes> notifyList)
 		{
-			PrirovoDevice radio = m_remoteControl.GetSelectedDevice ();
-			if (radio != null) {
+			PrirovoDevice device = m_remoteControl.GetSelectedDevice ();
+			if (device != null) {
 				foreach (NotifyCodes code in notifyList) {
-					m_remoteControl.DisplayNotifyValue (radio.Remote, code.ToString(), string.Empty, true);
+					m_remoteControl.DisplayNotifyValue (device.Remote, code.ToString(), string.Empty, true);
 				}
 			}			
 		}

@@ -13,7 +13,7 @@ namespace Remote_Droid
 	{
 		bool isDragging = false;
 
-        public NoSkipSeekBar (IntPtr arg1, JniHandleOwnership arg2) : base (arg1, arg2) { }
+        public NoSkipSeekBar (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
         public NoSkipSeekBar (Context context) : base(context) { }
         public NoSkipSeekBar (Context context, IAttributeSet attrs) : base (context, attrs) { }
         public NoSkipSeekBar (Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)

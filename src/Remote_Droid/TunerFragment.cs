@@ -125,11 +125,11 @@ namespace Remote_Droid
 
             // Channel and frequency steps use TouchListener, so holding the button keeps repeating
             // until release.
-            TouchListener tlISCup = new TouchListener(m_btnChannelUp, m_remoteControl, Commands.channel, "1");
-            m_btnChannelUp.SetOnTouchListener(tlISCup);
+            TouchListener tlChannelUp = new TouchListener(m_btnChannelUp, m_remoteControl, Commands.channel, "1");
+            m_btnChannelUp.SetOnTouchListener(tlChannelUp);
 
-            TouchListener tlISCdown = new TouchListener(m_btnChannelDown, m_remoteControl, Commands.channel, "-1");
-            m_btnChannelDown.SetOnTouchListener(tlISCdown);
+            TouchListener tlChannelDown = new TouchListener(m_btnChannelDown, m_remoteControl, Commands.channel, "-1");
+            m_btnChannelDown.SetOnTouchListener(tlChannelDown);
 
             // Seek is a single click per press; it does not repeat while held.
             m_btnSeekUp.Click += delegate
@@ -201,9 +201,9 @@ namespace Remote_Droid
 
             if (currentDevice != null)
             {
-                foreach (NotifyCodes command in notifyList)
+                foreach (NotifyCodes code in notifyList)
                 {
-                    m_remoteControl.DisplayNotifyValue(currentDevice.Remote, command.ToString(), String.Empty, true);
+                    m_remoteControl.DisplayNotifyValue(currentDevice.Remote, code.ToString(), String.Empty, true);
                 }
             }
         }

@@ -183,9 +183,9 @@ namespace Remote_Droid
 
             if (currentDevice != null)
             {
-                foreach (NotifyCodes command in notifyList)
+                foreach (NotifyCodes code in notifyList)
                 {
-                    m_remoteControl.DisplayNotifyValue(currentDevice.Remote, command.ToString(), String.Empty, true);
+                    m_remoteControl.DisplayNotifyValue(currentDevice.Remote, code.ToString(), String.Empty, true);
                 }
             }
 

@@ -129,8 +129,8 @@ namespace Remote_Droid
 
             // The slider reacts only to drags that start on its thumb; touches elsewhere on the
             // track are consumed.
-            SliderTouchListener buttonTouchListener = new SliderTouchListener();
-            m_sliderVolume.SetOnTouchListener(buttonTouchListener);
+            SliderTouchListener sliderTouchListener = new SliderTouchListener();
+            m_sliderVolume.SetOnTouchListener(sliderTouchListener);
 
             #endregion SetOnTouch
 
@@ -264,13 +264,13 @@ namespace Remote_Droid
         private void ClearDisplay(List<LormeRio.NotifyCodes> notifyList)
         {
             // With no selected device nothing is cleared.
-            LormeRio.PrirovoDevice ed = m_remoteControl.GetSelectedDevice();
+            LormeRio.PrirovoDevice device = m_remoteControl.GetSelectedDevice();
 
-            if (ed != null)
+            if (device != null)
             {
-                foreach (LormeRio.NotifyCodes nc in notifyList)
+                foreach (LormeRio.NotifyCodes code in notifyList)
                 {
-                    m_remoteControl.DisplayNotifyValue(ed.Remote, nc.ToString(), string.Empty, true);
+                    m_remoteControl.DisplayNotifyValue(device.Remote, code.ToString(), string.Empty, true);
                 }
             }
         }

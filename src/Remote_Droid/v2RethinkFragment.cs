@@ -19,7 +19,7 @@ namespace Remote_Droid
         /// </summary>
         private static MiviLio.MiviLio m_remoteControl;
         
-        private View m_v2InfoView;
+        private View m_v2RethinkView;
         private TextView m_txtRethink;
 		private bool m_enableButtons;
         private bool m_hidden;
@@ -50,13 +50,13 @@ namespace Remote_Droid
             base.OnCreateView( inflater, container, savedInstanceState );
             
             // Inflate the layout for this fragment
-            m_v2InfoView = inflater.Inflate( Resource.Layout.v2rethink_layout, container, false );
+            m_v2RethinkView = inflater.Inflate( Resource.Layout.v2rethink_layout, container, false );
 
 			// Applies hide and enable states set before the view existed, since those setters only
 			// store the flag while the view is null.
 			this.Hidden = m_hidden;
 			this.EnableButtons = m_enableButtons;
-            return m_v2InfoView;
+            return m_v2RethinkView;
         }
         public override void OnSaveInstanceState( Android.OS.Bundle savedInstanceState )
         {
@@ -91,13 +91,13 @@ namespace Remote_Droid
 		{
 			// This getter does not check for a null view, so it throws if read before
 			// OnCreateView.
-			get { return m_v2InfoView.Visibility == ViewStates.Invisible; }
+			get { return m_v2RethinkView.Visibility == ViewStates.Invisible; }
 			set 
 			{
 				m_hidden = value;
-				if ( m_v2InfoView != null )
+				if ( m_v2RethinkView != null )
 				{
-					m_v2InfoView.Visibility = ( value ) ? ViewStates.Invisible : ViewStates.Visible;
+					m_v2RethinkView.Visibility = ( value ) ? ViewStates.Invisible : ViewStates.Visible;
 				}
 			}
 		}
