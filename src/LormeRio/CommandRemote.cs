@@ -230,7 +230,7 @@ namespace LormeRio
 
             XmlElement ackElement = response.DocumentElement.FirstChild as XmlElement;
             // Only the first child is examined. Any further elements in the reply are ignored.
-            if (ackElement.Name == (string)command.ToString())
+            if (ackElement.Name == command.ToString())
             {
                 string responseStatus = ackElement.GetAttribute("status");
                 if (responseStatus.Equals("ack"))
@@ -374,7 +374,6 @@ namespace LormeRio
 
         private bool ParseUnsubscribeAckResponse(byte[] buffer, int size)
         {
-            bool inclusiveOR = true;
             bool ret = false;
             XmlDocument response = new XmlDocument();
             response.XmlResolver = null;
@@ -391,7 +390,7 @@ namespace LormeRio
                     string responseStatus = ackElement.GetAttribute("status");
                     if (responseStatus.Equals("ack"))
                     {
-                        ret |= inclusiveOR;
+                        ret = true;
                     }
                 }
             }
@@ -526,7 +525,7 @@ namespace LormeRio
                 //Obtain UDP response
                 int recvSize;
                 // Reset on every pass, because ReceiveFrom overwrites it with the sender.
-                EndPoint recvEndPoint = (EndPoint)m_notifyRemoteEndPoint;
+                EndPoint recvEndPoint = m_notifyRemoteEndPoint;
 
                 if (m_notifySocket != null)
                 {

@@ -43,9 +43,7 @@ namespace LormeRio
             long localIp = dhcpInfo.IpAddress;
             if (localIp != 0)
             {
-                long temp;
-                temp = subnetMask.Address;
-                subnetMask.Address = (~temp | localIp) & 4294967295L;
+                subnetMask.Address = (~subnetMask.Address | localIp) & 4294967295L;
                 m_localAddrs.Add(new AddressInfo( new IPAddress(dhcpInfo.IpAddress & 4294967295L), subnetMask));
             }
         }
@@ -69,7 +67,7 @@ namespace LormeRio
                 // Devices reply to the fixed port 7001. Bind throws if that port is already bound
                 // on this address, and nothing here catches it.
                 IPEndPoint replyEndPoint = new IPEndPoint(addrInfo.LocalAddress, m_transponderReplyPort);
-                replySocket.Bind((EndPoint)replyEndPoint);
+                replySocket.Bind(replyEndPoint);
                 replySocket.ReceiveTimeout = 1500;
 
                 SendPingPacket(addrInfo, pingSocket);
@@ -108,7 +106,7 @@ namespace LormeRio
             // Wait for a response.  Should only wait as long as the Rx timeout
             byte[] buffer = new byte[2048];
             IPEndPoint receiveIPEndPoint = new IPEndPoint(IPAddress.Any, 0);
-            EndPoint responseEndPoint = (EndPoint)receiveIPEndPoint;
+            EndPoint responseEndPoint = receiveIPEndPoint;
 
             try
             {

@@ -25,10 +25,8 @@ namespace Remote_Droid {
         // Constructors
 
         public DimFragment() {
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.dim);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.dim);
         }
 
         /// <summary>
@@ -36,10 +34,8 @@ namespace Remote_Droid {
         /// instance.
         /// </summary>
         public DimFragment(MiviLio.MiviLio remoteControl) {
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.dim);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.dim);
             m_remoteControl = remoteControl;
         }
 

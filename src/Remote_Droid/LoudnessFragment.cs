@@ -25,10 +25,8 @@ namespace Remote_Droid {
         // Constructors
 
         public LoudnessFragment() {
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.loudness);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.loudness);
         }
 
         /// <summary>
@@ -36,10 +34,8 @@ namespace Remote_Droid {
         /// instance.
         /// </summary>
         public LoudnessFragment(MiviLio.MiviLio remoteControl) {
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.loudness);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.loudness);
             m_remoteControl = remoteControl;
         }
 

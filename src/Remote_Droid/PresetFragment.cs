@@ -25,10 +25,8 @@ namespace Remote_Droid {
         // Constructors
 
         public PresetFragment() {
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.speaker_preset);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.speaker_preset);
         }
 
         /// <summary>
@@ -36,10 +34,8 @@ namespace Remote_Droid {
         /// instance.
         /// </summary>
         public PresetFragment(MiviLio.MiviLio remoteControl) {
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.speaker_preset);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.speaker_preset);
             m_remoteControl = remoteControl;
         }
 

@@ -39,13 +39,11 @@ namespace Remote_Droid {
         public TrimFragment() {
             // These four codes are the values this screen clears and asks the device for each time
             // it resumes.
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.center);
-            updateList.Add(NotifyCodes.subwoofer);
-            updateList.Add(NotifyCodes.surround);
-            updateList.Add(NotifyCodes.back);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.center);
+            m_updateList.Add(NotifyCodes.subwoofer);
+            m_updateList.Add(NotifyCodes.surround);
+            m_updateList.Add(NotifyCodes.back);
         }
 
         /// <summary>
@@ -54,13 +52,11 @@ namespace Remote_Droid {
         /// parameterless constructor.
         /// </summary>
         public TrimFragment(MiviLio.MiviLio remoteControl) {
-            var updateList = new List<NotifyCodes>();
-            updateList.Add(NotifyCodes.center);
-            updateList.Add(NotifyCodes.subwoofer);
-            updateList.Add(NotifyCodes.surround);
-            updateList.Add(NotifyCodes.back);
-
-            m_updateList = updateList;
+            m_updateList = new List<NotifyCodes>();
+            m_updateList.Add(NotifyCodes.center);
+            m_updateList.Add(NotifyCodes.subwoofer);
+            m_updateList.Add(NotifyCodes.surround);
+            m_updateList.Add(NotifyCodes.back);
             m_remoteControl = remoteControl;
 
         }

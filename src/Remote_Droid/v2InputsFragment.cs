@@ -54,39 +54,36 @@ namespace Remote_Droid
 		{
             InputNames = new Dictionary<TextView, string>();
 			
-			List<NotifyCodes> nlist = new List<NotifyCodes>();
-			nlist.Add(NotifyCodes.source_tuner);
-			nlist.Add(NotifyCodes.source);
-			nlist.Add(NotifyCodes.input_1);
-			nlist.Add(NotifyCodes.input_2);
-			nlist.Add(NotifyCodes.input_3);
-			nlist.Add(NotifyCodes.input_4);
-			nlist.Add(NotifyCodes.input_5);
-			nlist.Add(NotifyCodes.input_6);
-			nlist.Add(NotifyCodes.input_7);
-			nlist.Add(NotifyCodes.input_8);
-			m_updateList = nlist;
+			m_updateList = new List<NotifyCodes>();
+			m_updateList.Add(NotifyCodes.source_tuner);
+			m_updateList.Add(NotifyCodes.source);
+			m_updateList.Add(NotifyCodes.input_1);
+			m_updateList.Add(NotifyCodes.input_2);
+			m_updateList.Add(NotifyCodes.input_3);
+			m_updateList.Add(NotifyCodes.input_4);
+			m_updateList.Add(NotifyCodes.input_5);
+			m_updateList.Add(NotifyCodes.input_6);
+			m_updateList.Add(NotifyCodes.input_7);
+			m_updateList.Add(NotifyCodes.input_8);
 		}
 
         public v2InputsFragment(MiviLio.MiviLio remoteControl) : base()
         {
             InputNames = new Dictionary<TextView, string>();
             
-            List<NotifyCodes> nlist = new List<NotifyCodes>();
+            m_updateList = new List<NotifyCodes>();
 
 			// Order only affects the order in which values are cleared and requested.
-			nlist.Add(NotifyCodes.source_tuner);
-			nlist.Add(NotifyCodes.source);
-			nlist.Add(NotifyCodes.input_1);
-			nlist.Add(NotifyCodes.input_2);
-			nlist.Add(NotifyCodes.input_3);
-			nlist.Add(NotifyCodes.input_4);
-			nlist.Add(NotifyCodes.input_5);
-			nlist.Add(NotifyCodes.input_6);
-			nlist.Add(NotifyCodes.input_7);
-			nlist.Add(NotifyCodes.input_8);
-			
-			m_updateList = nlist;
+			m_updateList.Add(NotifyCodes.source_tuner);
+			m_updateList.Add(NotifyCodes.source);
+			m_updateList.Add(NotifyCodes.input_1);
+			m_updateList.Add(NotifyCodes.input_2);
+			m_updateList.Add(NotifyCodes.input_3);
+			m_updateList.Add(NotifyCodes.input_4);
+			m_updateList.Add(NotifyCodes.input_5);
+			m_updateList.Add(NotifyCodes.input_6);
+			m_updateList.Add(NotifyCodes.input_7);
+			m_updateList.Add(NotifyCodes.input_8);
 			
             m_remoteControl = remoteControl;         
         }

@@ -137,14 +137,14 @@ namespace Remote_Droid
             #region SetOnTouch - Up
 
             // Holding a button sends relative steps of +1 or -1 through TouchListener.
-            TouchListener upTouchListener = new TouchListener((ImageButton)m_btnVolumeUp, m_remoteControl, LormeRio.Commands.volume, "1", false);
+            TouchListener upTouchListener = new TouchListener(m_btnVolumeUp, m_remoteControl, LormeRio.Commands.volume, "1", false);
             m_btnVolumeUp.SetOnTouchListener(upTouchListener);
 
             #endregion SetOnTouch - Up
 
             #region SetOnTouch - Down
 
-            TouchListener downTouchListener = new TouchListener((ImageButton)m_btnVolumeDown, m_remoteControl, LormeRio.Commands.volume, "-1", false);
+            TouchListener downTouchListener = new TouchListener(m_btnVolumeDown, m_remoteControl, LormeRio.Commands.volume, "-1", false);
             m_btnVolumeDown.SetOnTouchListener(downTouchListener);
 
             #endregion SetOnTouch - Down

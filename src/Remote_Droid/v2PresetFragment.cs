@@ -47,9 +47,8 @@ namespace Remote_Droid
 			m_currentPreset = string.Empty;
 			PresetTable = new Dictionary<string, TextView>();
 			
-			List<NotifyCodes> nlist = new List<NotifyCodes>();
-			nlist.Add(NotifyCodes.speaker_preset);
-			m_updateList = nlist;
+			m_updateList = new List<NotifyCodes>();
+			m_updateList.Add(NotifyCodes.speaker_preset);
 		}
 
         public v2PresetFragment(MiviLio.MiviLio remoteControl) : base()
@@ -57,9 +56,8 @@ namespace Remote_Droid
 			m_currentPreset = string.Empty;
 			
 			PresetTable = new Dictionary<string, TextView>();
-			List<NotifyCodes> nlist = new List<NotifyCodes>();
-			nlist.Add(NotifyCodes.speaker_preset);
-			m_updateList = nlist;
+			m_updateList = new List<NotifyCodes>();
+			m_updateList.Add(NotifyCodes.speaker_preset);
         	
         	m_remoteControl = remoteControl;
         }

@@ -94,11 +94,11 @@ namespace Remote_Droid
 			// Channel and fine tune use touch listeners, not clicks, so press handling is left to
 			// TouchListener; seek sends one command per click.
 			TouchListener channelUp_listener 
-				= new TouchListener((ImageButton)m_btnChannelUp, m_remoteControl, Commands.channel, "1", false);
+				= new TouchListener(m_btnChannelUp, m_remoteControl, Commands.channel, "1", false);
 			m_btnChannelUp.SetOnTouchListener(channelUp_listener);
 
 			TouchListener channelDown_listener 
-				= new TouchListener((ImageButton)m_btnChannelDown, m_remoteControl, Commands.channel, "-1", false);
+				= new TouchListener(m_btnChannelDown, m_remoteControl, Commands.channel, "-1", false);
 			m_btnChannelDown.SetOnTouchListener(channelDown_listener);
 				
 			m_btnSeekUp.Click +=
@@ -112,11 +112,11 @@ namespace Remote_Droid
 				};
 			
 			TouchListener tuneUp_listener 
-				= new TouchListener((ImageButton)m_btnTuneUp, m_remoteControl, Commands.frequency, "1", false);
+				= new TouchListener(m_btnTuneUp, m_remoteControl, Commands.frequency, "1", false);
 			m_btnTuneUp.SetOnTouchListener(tuneUp_listener);
 
 			TouchListener tuneDown_listener 
-				= new TouchListener((ImageButton)m_btnTuneDown, m_remoteControl, Commands.frequency, "-1", false);		    
+				= new TouchListener(m_btnTuneDown, m_remoteControl, Commands.frequency, "-1", false);		    
 		    m_btnTuneDown.SetOnTouchListener(tuneDown_listener);
 		    
 		    Hidden = m_hidden;
