@@ -50,7 +50,7 @@ namespace LormeRio
         public int ControlPort
         {
             get { return m_controlPort; }
-            set { m_controlPort = value; ;}
+            set { m_controlPort = value; }
         }
         public int NotifyPort
         {

@@ -89,17 +89,17 @@ namespace Remote_Droid
 
             m_v2InfoView = inflater.Inflate(Resource.Layout.v2InfoView, container, false);
 
-            m_txtInput = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoInput); ;
-            m_txtMode = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoMode); ;
-            m_txtVolume = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVolume); ;
+            m_txtInput = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoInput);
+            m_txtMode = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoMode);
+            m_txtVolume = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVolume);
 
-            m_txtAudioInput = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoAudioInput); ;
-            m_txtAudioBits = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoAudioBits); ;
-            m_txtAudioBitstream = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoAudioBitstream); ;
+            m_txtAudioInput = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoAudioInput);
+            m_txtAudioBits = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoAudioBits);
+            m_txtAudioBitstream = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoAudioBitstream);
 
-            m_txtVideoInput = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVideoInput); ;
-            m_txtVideoFormat = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVideoFormat); ;
-            m_txtVideoSpace = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVideoSpace); ;
+            m_txtVideoInput = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVideoInput);
+            m_txtVideoFormat = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVideoFormat);
+            m_txtVideoSpace = m_v2InfoView.FindViewById<TextView>(Resource.Id.txtInfoVideoSpace);
 
             // Reapplies visibility and enable state that were set before the view was inflated.
             Hidden = m_hidden;

@@ -8,8 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using Android.Util;
-
 using MiviLio;
 using LormeRio;
 

@@ -252,9 +252,6 @@ namespace Remote_Droid
                             m_sliderVolume.Progress = Convert.ToInt32( m_remoteControl.MapValueToSlider( -96, 11, (float)Convert.ToDouble( value.Replace( " ", string.Empty ), CultureInfo.InvariantCulture ) ) );
                         }
                     }
-                    else
-                    {
-                    }
                     // Reset on every volume update, so only the first reply after a drag is kept
                     // off the slider.
                     m_sliderCommandActive = false;
