@@ -345,7 +345,7 @@ namespace Remote_Droid
 		/// </summary>
 		public bool Hidden {
 			get {
-				return m_ModeView.Visibility == ViewStates.Invisible ? true : false;
+				return m_ModeView.Visibility == ViewStates.Invisible;
 			}
 			set {
 				m_hidden = value;

@@ -115,7 +115,7 @@ namespace Remote_Droid {
         /// </summary>
         public bool Hidden {
             get {
-                return (m_PresetView.Visibility == ViewStates.Invisible) ? true : false;
+                return m_PresetView.Visibility == ViewStates.Invisible;
             }
             set {
                 if (m_PresetView != null)

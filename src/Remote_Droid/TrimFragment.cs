@@ -216,7 +216,7 @@ namespace Remote_Droid {
         /// </summary>
         public bool Hidden {
             get {
-                return (m_TrimView.Visibility == ViewStates.Invisible) ? true : false;
+                return m_TrimView.Visibility == ViewStates.Invisible;
             }
             set {
                 m_hidden = value;

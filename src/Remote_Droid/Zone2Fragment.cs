@@ -185,7 +185,7 @@ namespace Remote_Droid
 		public bool Hidden {
 			get {
 				if (m_Zone2View != null) {
-					return (m_Zone2View.Visibility == ViewStates.Invisible) ? true : false;
+					return m_Zone2View.Visibility == ViewStates.Invisible;
 				}
 				// With no view yet the fragment reports itself as hidden.
 				return true;
