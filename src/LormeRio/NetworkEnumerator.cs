@@ -48,9 +48,8 @@ namespace LormeRio
                 for (IntPtr buff = ifap; buff != IntPtr.Zero;) {
                     ifaddrs addr = (ifaddrs)Marshal.PtrToStructure(buff, typeof(ifaddrs));
 
-                    // Keeps interfaces that are up (IFF_UP, 1) and not loopback (IFF_LOOPBACK, 8),
-                    // and that have an address.
-                    if (addr.ifa_addr != IntPtr.Zero && (addr.ifa_flags & 1) != 0 && (addr.ifa_flags & 8) == 0)
+                    // Keeps interfaces that are up and not loopback, and that have an address.
+                    if (addr.ifa_addr != IntPtr.Zero && (addr.ifa_flags & (uint)IFF.UP) != 0 && (addr.ifa_flags & (uint)IFF.LOOPBACK) == 0)
                     {
                         sockaddr sockAddr = (sockaddr)Marshal.PtrToStructure(addr.ifa_addr, typeof(sockaddr));
 
@@ -92,9 +91,9 @@ namespace LormeRio
 
             foreach (KeyValuePair<string, NetInterfaceInfo> infoPair in netMap)
             {
-                // Only link type 6 is kept. Interfaces with no link-layer entry have Type 0 and
+                // Only Ethernet links are kept. Interfaces with no link-layer entry have Type 0 and
                 // are skipped.
-                if (infoPair.Value.Type == 6)
+                if (infoPair.Value.Type == (byte)IFT.IFT_ETHER)
                 {
                     //  Only walk interfaces that have an address
                     if (infoPair.Value.Address != null)
