@@ -116,7 +116,7 @@ namespace Remote_Droid
 
         /// <summary>
         /// Binds the text views. Until this runs they are null, so property setters do nothing and
-        /// getters throw.
+        /// getters give empty strings.
         /// </summary>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {

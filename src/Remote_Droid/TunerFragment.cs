@@ -157,8 +157,7 @@ namespace Remote_Droid
         }
 
         /// <summary>
-        /// The getters read the text fields directly, so saving before OnCreateView has run would
-        /// throw on a null field.
+        /// Before OnCreateView has set the text fields, the getters give empty strings.
         /// </summary>
         public override void OnSaveInstanceState(Bundle savedInstanceState)
         {
