@@ -3,7 +3,7 @@ namespace LormeRio
     using System;
     using System.Runtime.InteropServices;
 
-    #region file: IPUtils.cs
+    #region IPUtils
 
     /// <summary>
     /// Layout of a native getifaddrs list node; field order and types must match the C struct for

@@ -28,7 +28,7 @@ namespace MiviLio
             m_button = btn;
         }
 
-        #region Android script helpers
+        #region View.IOnTouchListener
         public bool OnTouch(View v, MotionEvent e)
         {
             var handled = false;
